@@ -1,0 +1,10 @@
+using RalsaTia.Data;
+
+
+namespace RalsaTia.Common.Items {
+    internal class ChipInfo {
+        public ChipInfo() {
+
+        }
+    }
+}

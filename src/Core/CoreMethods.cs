@@ -1,0 +1,91 @@
+using RalsaTia.Common;
+using RalsaTia.Shell;
+using RalsaTia.Data;
+using RalsaTia.Diagnostics;
+using System;
+using System.Linq;
+using System.Data;
+using System.Collections.Generic;
+using System.Collections.Concurrent;
+
+namespace RalsaTia.Core
+{
+    internal static class CoreMethods
+    {
+        /// <summary>
+        /// Yields the same formula once for every non-constant parameter that references the route,
+        /// so a formula with two matching parameters appears twice; callers that need distinct
+        /// formulas must de-duplicate.
+        /// </summary>
+        public static IEnumerable<FormulaData> FindFormulasByPropertyName(string fieldName, string propertyName, IEnumerable<FormulaData> formulas)
+        {
+            foreach (var formula in formulas)
+            {
+                foreach (var param in formula.Params.Where(p => p.Value is Param && ((Param)p.Value).ParamType != EParamTypes.Const).Select(x => (Param)x.Value))
+                {
+                    if (IsPropertyAttachFormula(param, fieldName, propertyName))
+                        yield return formula;
+                }
+            }
+        }
+
+        public static bool IsVaildChipPackageIncludeFiles(string[] files)
+        {
+            var vaildFiles = new string[] { ".op", ".dsl" };
+            // Compares by file name only (text after the last backslash), so every required
+            // include file must be present somewhere in the list; duplicates of one name inflate
+            // the count.
+            var t1 = files.Select(x => x.Split('\\').Last()).Count(x => Define.ChipPackageIncludeFiles.Contains(x)) == Define.ChipPackageIncludeFiles.Length;
+            // Intersect uses full paths, so entries with a directory prefix never match and pass
+            // this check vacuously.
+            var t2 = files.Intersect(Define.ChipPackageIncludeFiles).All(x => vaildFiles.Any(k => x.EndsWith(k)));
+            return t1 && t2;
+        }
+
+        public static bool IsVaildRoute(string route)
+        {
+            // A route is exactly "field/property"; "a/b/c" or a name without a slash is rejected
+            // and reported.
+            var t = route.Split('/');
+            if (t.Length != 2)
+            {
+                MessageCenter.PushMessageByType("无效的路由，路由名：" + route, EMessageClass.Error);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Route params match directly; operator params match if any route parameter of the
+        /// looked-up operator matches, one level deep only.
+        /// </summary>
+        static bool IsPropertyAttachFormula(Param param, string fieldName, string propertyName)
+        {
+            if (param.ParamType == EParamTypes.Route)
+            {
+                var r = param.GetString().Split('/');
+                if (r.Length == 2 && r[0].Equals(fieldName) && r[1].Equals(propertyName))
+                    return true;
+            }
+            else if (param.ParamType == EParamTypes.Operator)
+            {
+                var op = DomainCurrent.FindCurrentOperator(param.GetString());
+
+                var pramsRoute = op.Params
+                    .Where(x => x.Value is Param && ((Param)x.Value).ParamType != EParamTypes.Const)
+                    .Select(x => (Param)x.Value);
+
+                foreach (var p in pramsRoute)
+                {
+                    if (p.ParamType != EParamTypes.Route)
+                        continue;
+
+                    var r = p.GetString().Split('/');
+                    if (r.Length == 2 && r[0].Equals(fieldName) && r[1].Equals(propertyName))
+                        return true;
+                }
+            }
+            return false;
+        }
+    }
+}
