@@ -1,7 +1,7 @@
 using RalsaTia.Data;
 using RalsaTia.Common;
 using Exceptions = RalsaTia.Diagnostics.Exceptions;
-using MessageCenter = RalsaTia.Shell.MessageCenter;
+using MessageCenter = RalsaTia.MessageCenter;
 
 using System.Linq;
 using System;
@@ -93,7 +93,7 @@ namespace RalsaTia.Core
         /// <summary>
         /// Lists every property as "field/property", the same form IsVaildRoute accepts.
         /// </summary>
-        internal static IEnumerable<string> GetChipModelAllRoutes(ChipModel chipModel)
+        internal static IEnumerable<string> GetChipModelAllRoutes(this ChipModel chipModel)
         {
             return chipModel.PropertyMapField
                 .SelectMany(x => x.Value.Select(k => x.Key + "/" + k.Key));

@@ -32,17 +32,17 @@ namespace RalsaTia.Core
         public static bool IsVaildChipPackageIncludeFiles(string[] files)
         {
             var vaildFiles = new string[] { ".op", ".dsl" };
-            // Compares by file name only (text after the last backslash), so every required
+            // Compares by file name only (Path.GetFileName), so every required
             // include file must be present somewhere in the list; duplicates of one name inflate
             // the count.
-            var t1 = files.Select(x => x.Split('\\').Last()).Count(x => Define.ChipPackageIncludeFiles.Contains(x)) == Define.ChipPackageIncludeFiles.Length;
+            var t1 = files.Select(x => System.IO.Path.GetFileName(x)).Count(x => Define.ChipPackageIncludeFiles.Contains(x)) == Define.ChipPackageIncludeFiles.Length;
             // Intersect uses full paths, so entries with a directory prefix never match and pass
             // this check vacuously.
             var t2 = files.Intersect(Define.ChipPackageIncludeFiles).All(x => vaildFiles.Any(k => x.EndsWith(k)));
             return t1 && t2;
         }
 
-        public static bool IsVaildRoute(string route)
+        public static bool IsVaildRoute(this string route)
         {
             // A route is exactly "field/property"; "a/b/c" or a name without a slash is rejected
             // and reported.

@@ -130,6 +130,7 @@ namespace RalsaTia.Core
 
                     item.Value.Setter?.Invoke(src, val);
                 }
+                return true;
             }
 
             return false;
@@ -137,7 +138,7 @@ namespace RalsaTia.Core
 
         /// <summary>
         /// Reverse direction: reads each matched member from src and writes it to the chip route.
-        /// This also returns false on every path.
+        /// Returns true once matched routes were synced.
         /// </summary>
         public bool RecvcardSynchronizationBack(object src, IEnumerable<string> matchRoutes = null)
         {
@@ -150,6 +151,7 @@ namespace RalsaTia.Core
                     object val = item.Value.Getter.Invoke(src);
                     RalsaTiaCore.SetPropertyValueByRoute(DomainCurrent.CurrentChipModel, item.Key, val);
                 }
+                return true;
             }
 
             return false;

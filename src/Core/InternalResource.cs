@@ -35,7 +35,7 @@ namespace RalsaTia.Core
             set
             {
                 m_InternalResDir = value;
-                chipPackagesFolder = m_InternalResDir + @"\chippackages";
+                chipPackagesFolder = Path.Combine(m_InternalResDir, "chippackages");
 
                 FileUtils.CheckDirIsExistedAndCreate(m_InternalResDir, chipPackagesFolder);
             }

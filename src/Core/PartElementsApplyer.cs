@@ -77,7 +77,7 @@ namespace RalsaTia.Core
             }
             else
             {
-                var model = SingletonInternal<MultiInstancesManager>.Instance.GetChipModelByIndex(instanceIndex);
+                var model = SingletonInternal<MultiInstancesManager>.Instance.GetChipModelByIndex(instanceIndex - 1);
                 regs = model.GetAllRegisters();
             }
 
@@ -99,8 +99,8 @@ namespace RalsaTia.Core
             }
             else
             {
-                SingletonInternal<MultiInstancesManager>.Instance.SetRegistersDataGrid(instanceIndex, eObj);
-                SingletonInternal<MultiInstancesManager>.Instance.SetRegistersDataGridEnabled(instanceIndex, true);
+                SingletonInternal<MultiInstancesManager>.Instance.SetRegistersDataGrid(instanceIndex - 1, eObj);
+                SingletonInternal<MultiInstancesManager>.Instance.SetRegistersDataGridEnabled(instanceIndex - 1, true);
             }
             return true;
         }
@@ -130,8 +130,6 @@ namespace RalsaTia.Core
             }
             else
             {
-                // Edits look up index minus one, while Apply looked up the model with the raw
-                // instance index.
                 var chip = SingletonInternal<MultiInstancesManager>.Instance.GetChipModelByIndex(instanceIndex - 1);
                 var regSet = SingletonInternal<MultiInstancesManager>.Instance.GetRegisterViewByIndex(instanceIndex - 1);
                 RalsaTiaCore.SetRegisterValue(chip, eventArgs.Row, reg, 0, 15, value);

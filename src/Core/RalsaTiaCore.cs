@@ -449,6 +449,17 @@ namespace RalsaTia.Core
             registerValueSetters.Clear();
             routeValueSetters.Clear();
             SetPropertyValueByRoutePrivate(chipModel, route, value);
+            if (DomainCurrent.IsRegInitToProperties || !routeValueSetters.ContainsKey(route)) return;
+            var target = route.Split('/');
+            DataSynchronous.FormulasAttachLogic(chipModel, target[0], target[1], ref routeValueSetters, ref registerValueSetters);
+            if (chipModel != DomainCurrent.CurrentChipModel) return;
+            var changed = routeValueSetters.ToList();
+            foreach (var pair in changed.Where(x => DataContainer.IsUIDataDrivenItemsExisting(chipModel.Header.Id, chipModel.Header.Version, x.Key)))
+            {
+                foreach (var item in DataContainer.FindUIDataDrivenItems(chipModel.Header.Id, chipModel.Header.Version, pair.Key).ToList())
+                    item.Setter(item.UIElement, pair.Value);
+            }
+            MessageCenter.PushMessageByType(string.Join(",", changed.Select(x => x.Key)), EMessageClass.ChipPropertyChanged);
         }
 
         private static void SetPropertyValueByRoutePrivate(ChipModel chipModel, string route, object value)

@@ -31,9 +31,9 @@ namespace RalsaTia.Core
                 // latest root.
                 m_SharedDirectory = value;
 
-                // A root of "root" gives "root\formulas" and "root\operators".
-                sharedFormulasDir = m_SharedDirectory + "\\formulas"; 
-                sharedFormulaOperatorsDir= m_SharedDirectory + "\\operators";
+                // A root of "root" gives "root/formulas" and "root/operators".
+                sharedFormulasDir = Path.Combine(m_SharedDirectory, "formulas"); 
+                sharedFormulaOperatorsDir= Path.Combine(m_SharedDirectory, "operators");
 
                 FileUtils.CheckDirIsExistedAndCreate(m_SharedDirectory, sharedFormulasDir, sharedFormulaOperatorsDir);
 

@@ -1,6 +1,7 @@
 using RalsaTia.Common;
 using RalsaTia.Data;
 using RalsaTia.Diagnostics;
+using RalsaTia.Shell;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

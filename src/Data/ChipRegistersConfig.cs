@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using RalsaTia.Common;
 using RalsaTia.Data.Scripts;
-using RalsaTia.Model;
 
 namespace RalsaTia.Data
 {

@@ -1,7 +1,6 @@
 using RalsaTia.Common;
 using RalsaTia.Core;
 using RalsaTia.Data;
-using RalsaTia.Domain;
 using System;
 
 namespace RalsaTia.Shell

@@ -1,7 +1,6 @@
 using Ionic.Zip;
 using RalsaTia.Common;
 using RalsaTia.Data;
-using RalsaTia.Domain;
 using System;
 using System.IO;
 using System.Linq;
@@ -14,7 +13,7 @@ namespace RalsaTia.Shell
 
         public bool ChipProjectToPackageBinFile(string projectDir, string outputDir)
         {
-            string headerFile = projectDir + "\\" + Define.ChipPackageIncludeFiles[0];
+            string headerFile = Path.Combine(projectDir, Define.ChipPackageIncludeFiles[0]);
             // 确保项目中有文件
             if (!File.Exists(headerFile))
             {
@@ -29,7 +28,7 @@ namespace RalsaTia.Shell
             // 尝试取得项目名
             string projectName = chipHeader.Name.Replace('/', '&');
             string versionString = chipHeader.Version.Replace('/','&');
-            string outputBinFileName =outputDir + "\\" + projectName + "_" + versionString + ".bin";
+            string outputBinFileName = Path.Combine(outputDir, projectName + "_" + versionString + ".bin");
             string cacheFileName = DefineDirectories.ChipCacheFileName;
             if (!Directory.Exists(DefineDirectories.ChipDomainCacheDir))
             {
@@ -47,7 +46,7 @@ namespace RalsaTia.Shell
             }
 
             // 借用DES（本团队自定义可更改），加密bin字节流
-            byte[] encrypted = CryptUtils.DES.Encrypt(buffer, "DES_KEY_PLACEHOLDER", "DES_IV_PLACEHOLDER");
+            byte[] encrypted = CryptUtils.DES.Encrypt(buffer, "RTchipPk", "RTbinIV8");
 
             // 将加密后的字节流写出到指定bin文件
             FileUtils.BytesToBinFile(encrypted, outputBinFileName);
@@ -109,7 +108,7 @@ namespace RalsaTia.Shell
                     fs.Read(buffer, 0, buffer.Length);
 
                     //借用DES（本团队自定义可更改），解密出bin字节流
-                    chipZipBuffer = CryptUtils.DES.Decrypt(buffer, "DES_KEY_PLACEHOLDER", "DES_IV_PLACEHOLDER");
+                    chipZipBuffer = CryptUtils.DES.Decrypt(buffer, "RTchipPk", "RTbinIV8");
                     return true;
                 }
             }
@@ -130,7 +129,7 @@ namespace RalsaTia.Shell
             }
             FileInfo fileInfo = new FileInfo(binFileName.Replace('/', '\\').Split('\\').Last());
             //步骤2：预处理，用于检查当前输出文件夹是否存在，不存在则新建.
-            string projectName = outputFolder + "\\" + fileInfo.Name;
+            string projectName = Path.Combine(outputFolder, fileInfo.Name);
             if (!Directory.Exists(projectName))
             {
                 Directory.CreateDirectory(projectName);

@@ -201,7 +201,7 @@ namespace RalsaTia.Shell
                     // Slashes in the chip name become '&' so the name stays a single file name
                     // instead of creating subfolders. For example "A/B" gives "A&B.bin". An
                     // existing file of that name is overwritten.
-                    string destFileName = DefineDirectories.DefaultChipPackagesDir + "\\" + chipHeader.Name.Replace('/', '&') + ".bin";
+                    string destFileName = System.IO.Path.Combine(DefineDirectories.DefaultChipPackagesDir, chipHeader.Name.Replace('/', '&') + ".bin");
 
                     System.IO.File.Copy(chipBinFileName, destFileName, true);
 
@@ -285,7 +285,7 @@ namespace RalsaTia.Shell
 
             // The cache file is named by chip only, so each download replaces the previous cached
             // version of that chip (FileMode.Create truncates).
-            var destPath = DefineDirectories.ChipDomainCacheDir + "\\" + chipName + ".bin";
+            var destPath = System.IO.Path.Combine(DefineDirectories.ChipDomainCacheDir, chipName + ".bin");
 
             using (var desFs = new System.IO.FileStream(destPath, System.IO.FileMode.Create))
             {

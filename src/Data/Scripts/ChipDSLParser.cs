@@ -1,8 +1,6 @@
 using RalsaTia.Common;
 using RalsaTia.Data.Scripts;
 using RalsaTia.Diagnostics;
-using RalsaTia.Domain;
-using RalsaTia.Plugins;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using RalsaTia.Shell;
+using RalsaTia.Tests.Host;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace RalsaTia.Tests
+{
+    /// <summary>
+    /// The domain is process-wide: this fixture does the host's part once, registering everything
+    /// the tests use before the single Start. Each issue's tests add their registrations through
+    /// the partial methods below.
+    /// </summary>
+    public sealed partial class DomainFixture
+    {
+        public const int ChipId = 0x1A;
+        public const string Version = "V1.0";
+
+        public DomainFixture()
+        {
+            WorkDir = Path.Combine(Path.GetTempPath(), "RalsaTiaTests-" + Guid.NewGuid().ToString("N"));
+            CopyDir(Path.Combine(AppContext.BaseDirectory, "TestData"), WorkDir);
+            ResourceDir = Path.Combine(WorkDir, "resource");
+            SharedDir = Path.Combine(WorkDir, "shared");
+            PackageDir = Path.Combine(ResourceDir, "chippackages", "TestChip");
+
+            // A package folder without its uidesigner: skipped at Start, the others still load.
+            BrokenDir = Path.Combine(ResourceDir, "chippackages", "Broken");
+            Directory.CreateDirectory(BrokenDir);
+            foreach (var name in new[] { "chipfile.ct", "registers", "ramtable.ram" })
+                File.Copy(Path.Combine(PackageDir, name), Path.Combine(BrokenDir, name));
+
+            ChipDomainShellServices.AddChipDomainMessageHandler(msg => Messages.Add(msg.Message));
+            try { ChipDomainShellServices.SwitchCurrentChip(ChipId, Version); }
+            catch (Exception ex) { SwitchBeforeStart = ex; }
+
+            PrepareResources();
+            ChipDomainShellServices.UseResource(s => s.InternalResDir = ResourceDir);
+            ChipDomainShellServices.UseSharedResource(s => s.SharedDir = SharedDir);
+            ChipDomainShellServices.UseUIEngine(s => s.RegistUIEngineConstructorRule<TestUIRule>());
+            RegisterHostParts();
+            ChipDomainShellServices.Start();
+        }
+
+        public string WorkDir { get; }
+        public string ResourceDir { get; }
+        public string SharedDir { get; }
+        public string PackageDir { get; }
+        public string BrokenDir { get; }
+        public Exception SwitchBeforeStart { get; }
+        public List<string> Messages { get; } = new List<string>();
+
+        /// <summary>Files a test issue puts into the resource folder before Start.</summary>
+        partial void PrepareResources();
+
+        /// <summary>Host parts a test issue registers before Start.</summary>
+        partial void RegisterHostParts();
+
+        public static void CopyDir(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (var file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
+            foreach (var dir in Directory.GetDirectories(from)) CopyDir(dir, Path.Combine(to, Path.GetFileName(dir)));
+        }
+    }
+
+    [CollectionDefinition("Domain")]
+    public sealed class DomainCollection : ICollectionFixture<DomainFixture>
+    {
+    }
+}

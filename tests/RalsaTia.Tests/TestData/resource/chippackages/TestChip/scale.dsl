@@ -1,0 +1,16 @@
+[novaformula]
+// private formula: half the brightness plus ten, kept in 0..100
+def infos_base
+Name:ScaleBrightness
+ReturnType:UShort
+ReturnValueRoute:gamma/Scaled
+Range:0,100
+end
+def params
+bri:Route,gamma/Brightness
+k:Const,2
+end
+def func
+local half = bri / k
+RESULT = half + 10
+end
