@@ -41,6 +41,7 @@ namespace RalsaTia.Tests
             ChipDomainShellServices.UseResource(s => s.InternalResDir = ResourceDir);
             ChipDomainShellServices.UseSharedResource(s => s.SharedDir = SharedDir);
             ChipDomainShellServices.UseUIEngine(s => s.RegistUIEngineConstructorRule<TestUIRule>());
+            RegisterUIParts();
             RegisterHostParts();
             ChipDomainShellServices.Start();
         }
@@ -53,10 +54,13 @@ namespace RalsaTia.Tests
         public Exception SwitchBeforeStart { get; }
         public List<string> Messages { get; } = new List<string>();
 
-        /// <summary>Files a test issue puts into the resource folder before Start.</summary>
+        /// <summary>Files put into the resource folder before Start (packages tests).</summary>
         partial void PrepareResources();
 
-        /// <summary>Host parts a test issue registers before Start.</summary>
+        /// <summary>UI commands registered before Start (UI engine tests).</summary>
+        partial void RegisterUIParts();
+
+        /// <summary>Host parts registered before Start (host plug-in tests).</summary>
         partial void RegisterHostParts();
 
         public static void CopyDir(string from, string to)
