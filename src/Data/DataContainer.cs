@@ -108,9 +108,8 @@ namespace RalsaTia.Data
         /// <returns></returns>
         public static IDictionary<int, string> GetAllChipModelNames()
         {
-            // ToDictionary keys by id alone, so two registered versions of the same chip id make
-            // this throw ArgumentException for the duplicate key.
-            return _ChipModels.Values.ToDictionary(x => x.Header.Id, x => x.Header.Name);
+            // Keyed by id alone: the versions of one chip id give one entry.
+            return _ChipModels.Values.GroupBy(x => x.Header.Id).ToDictionary(x => x.Key, x => x.First().Header.Name);
         }
         /// <summary>
         /// 添加芯片构造规则函数
