@@ -19,11 +19,26 @@ namespace RalsaTia.Tests.Host
         public UIElementPadding Padding { get; set; }
         public EDockStyle Dock { get; set; }
         public bool IsDisposed { get; set; }
+        public HostPanel Parent { get; private set; }
+        public event CustomEventHandler ParentChanged;
+
+        internal void SetParent(HostPanel parent)
+        {
+            Parent = parent;
+            ParentChanged?.Invoke(this, EventArgs.Empty);
+        }
     }
 
     public class HostPanel : HostControl
     {
         public List<HostControl> Controls { get; } = new List<HostControl>();
+
+        /// <summary>Adds a child; like a desktop toolkit, the child raises ParentChanged.</summary>
+        public void Add(HostControl control)
+        {
+            Controls.Add(control);
+            control.SetParent(this);
+        }
     }
 
     public class HostTextBox : HostControl
@@ -61,5 +76,10 @@ namespace RalsaTia.Tests.Host
             Rows[row][column] = text;
             DataChanged?.Invoke(this, new DataGridDataChangedEventArgs(column, row, text));
         }
+    }
+
+    /// <summary>The grid of the register part of multi-instance model 0: its Name is the designer's element type.</summary>
+    public class PART_REGISTERS_INST0 : HostDataGrid
+    {
     }
 }

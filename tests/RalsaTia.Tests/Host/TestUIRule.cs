@@ -24,13 +24,14 @@ namespace RalsaTia.Tests.Host
 
         public IEnumerable<IUIUniqueGenRuleItem> GenItems { get; } = new IUIUniqueGenRuleItem[]
         {
-            new UIUniqueGenRulePanelItem<HostPanel, HostControl>((p, c) => p.Controls.Add(c), (p, c) => p.Controls.Remove(c), p => p.Controls.Clear()),
+            new UIUniqueGenRulePanelItem<HostPanel, HostControl>((p, c) => p.Add(c), (p, c) => p.Controls.Remove(c), p => p.Controls.Clear()),
             new UIUniqueGenRuleItem<HostTextBox>()
                 .SetBindingBehaviour("Committed", t => t.Text, (t, v) => t.Text = v?.ToString())
                 .AddEventHandlerApplyer("Committed", (t, h) => t.Committed += h)
                 .AddCustomProperty<string>("Caption", (t, v) => t.Caption = v, t => t.Caption),
             new UIUniqueGenRuleItem<HostButton>()
                 .AddEventHandlerApplyer("Click", (b, h) => b.Click += h)
+                .AddEventHandlerApplyer("ParentChanged", (b, h) => b.ParentChanged += h)
                 .AddCustomProperty<string>("Caption", (b, v) => b.Caption = v, b => b.Caption),
             new UIUniqueGenRuleDataGridItem<HostDataGrid>()
                 .SetRowMethods((g, ps) => g.Rows.Add(ps.Select(x => x).ToList()), (g, ps) => g.Rows.Clear(), g => g.Rows.Count)
@@ -41,6 +42,8 @@ namespace RalsaTia.Tests.Host
                 .SetColumnWidthMethod((g, col, w) => { })
                 .SetAutoColumnWidthMethod((g, col, mode) => { })
                 .SetDataChangedEventHandler((g, h) => g.DataChanged += h),
+            // PART_REGISTERS_INST0 elements need an item of that name; the grid methods come from the DataGrid item.
+            new UIUniqueGenRuleItem<PART_REGISTERS_INST0>(),
         };
     }
 }
