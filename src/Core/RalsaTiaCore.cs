@@ -327,7 +327,7 @@ namespace RalsaTia.Core
         {
             if (regRangeItem.GetIntersectionBetweenRanges((byte)customRange.Min, (byte)customRange.Max, out var intersection))
             {
-                return new RegisterRangeValueItem(regRangeItem.RegisterType, regRangeItem.RegisterIndex, (byte)intersection.Min, (byte)intersection.Max);
+                return new RegisterRangeValueItem(regRangeItem.RegisterType, regRangeItem.RegisterIndex, (byte)intersection.Min, (byte)intersection.Max, regRangeItem.BitRange.Min);
             }
             // Returns null when the ranges do not intersect. The caller filters for intersection
             // first, so it never receives null.
@@ -412,9 +412,11 @@ namespace RalsaTia.Core
                     // https://stackoverflow.com/questions/7217822/generic-c-sharp-value-cast-and-properties-normal-or-strange-behavior
 
                     old = Convert.ToUInt16(valueFromProp);
-                    var newValue = Convert.ToUInt16(val);
+                    // The slice is read from the register as written and put into the property
+                    // below the binding's lowest bit (Value), as a switch reads it.
+                    var newValue = result;
                     var newBitsValue = NumberUtils.GetBitsValue(newValue, (byte)regRangeValueItem.BitRange.Max, (byte)regRangeValueItem.BitRange.Min);
-                    valueFromProp = NumberUtils.SetBitsValue(ref old, (byte)regRangeValueItem.BitRange.Max, (byte)regRangeValueItem.BitRange.Min, newBitsValue);
+                    valueFromProp = NumberUtils.SetBitsValue(ref old, (byte)(regRangeValueItem.BitRange.Max - (decimal)regRangeValueItem.Value), (byte)(regRangeValueItem.BitRange.Min - (decimal)regRangeValueItem.Value), newBitsValue);
                 }
                 SetPropertyValueByRoute(model, item.Item1, valueFromProp);
             }

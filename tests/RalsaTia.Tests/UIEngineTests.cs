@@ -125,6 +125,10 @@ namespace RalsaTia.Tests
             Assert.Equal(0x0142, Data.GetCurrentChipRegisters()[0].r);
             Assert.Equal(0x42, Data.GetCurrentChipPropertyValue<int>("gamma/Brightness"));
             Assert.Equal((ushort)43, Data.GetCurrentChipPropertyValue<ushort>("gamma/Scaled"));
+            // Enabled is bit 15 of B[0]: clearing the cell clears the property and stays cleared.
+            grid.EditCell(3, 0, "0000");
+            Assert.False(Data.GetCurrentChipPropertyValue<bool>("params_extendproperty/Enabled"));
+            Assert.Equal(("0000", 0), (grid.Rows[0][3], (int)Data.GetCurrentChipRegisters()[0].b));
 
             Data.SetCurrentChipPropertyValue<ushort>(s => { s.Route = "gamma/Contrast"; s.Value = 0x33; });
             Assert.Equal("0033", grid.Rows[1][1]);
