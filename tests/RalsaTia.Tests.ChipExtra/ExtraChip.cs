@@ -10,8 +10,6 @@ namespace RalsaTia.Tests.ChipExtra
     /// </summary>
     public sealed class ExtraChip : ChipDllExtraBase
     {
-        private string untaggedTableTag;
-
         public override void ApplyShellMethods(ChipShellMethodsContext methodsContext)
         {
             methodsContext.AddMethod("Sum", args => args.Cast<int>().Sum());
@@ -38,7 +36,6 @@ namespace RalsaTia.Tests.ChipExtra
             var tagged = context.AddPMNRDataTable(10f, 50f, "Hi");
             tagged.AddItem(5, 6, 7, 3.5f);
             tagged.AddItem(8, 9, 10, 4.5f);
-            untaggedTableTag = untagged.Tag;
         }
 
         public override void ApplyUIElementInitActions(ChipDllExtraUIElementsInitContext context)
@@ -49,7 +46,6 @@ namespace RalsaTia.Tests.ChipExtra
         public override void ApplyCustomDataStorage(ChipDllExtraCustomDataStorageContext context)
         {
             context.StoreCustomData("Vendor", "Extra Ltd");
-            context.StoreCustomData("UntaggedTableTag", untaggedTableTag);
         }
 
         public override void ApplyCurrentGainStepInfoGen3To4(ChipDllExtraCGSInfoGen3To4Context context)

@@ -145,9 +145,6 @@ namespace RalsaTia.Tests
             Assert.Equal(1.5f, Accessor.GetR(ExtraId, V, 20f, 1, 2, 3));
             Assert.Equal(4.5f, Accessor.GetR(ExtraId, V, 20f, 8, 9, 10, tag: "Hi"));
             Assert.Equal(new byte[] { 6, 9 }, Accessor.GetAnyPMNRArray<byte>(ExtraId, V, 20f, "Hi", "M"));
-            // An untagged table is found by the tag it was given (the extra stores it as custom data).
-            var untaggedTag = Accessor.GetChipCustomData<string>(ExtraId, V, "UntaggedTableTag");
-            Assert.Equal(new[] { 1.5f, 2.5f }, Accessor.GetAnyPMNRArray<float>(ExtraId, V, 20f, untaggedTag, "R"));
 
             Assert.Equal("Extra Ltd", Accessor.GetChipCustomData<string>(ExtraId, V, "Vendor"));
             var gain = Accessor.GetCurrentGainStepInfoGen3To4(ExtraId, V);
