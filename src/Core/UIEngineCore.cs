@@ -234,6 +234,20 @@ namespace RalsaTia.Core
         /// </remarks>
         public bool ApplyUIConfigsToContainer<TContainer>(int chipId, string chipVersion, ref TContainer overload, string containerName = null) where TContainer : class
         {
+            // Both injecting markers are cleared on every path by which an injection ends.
+            try
+            {
+                return ApplyUIConfigsToContainerCore(chipId, chipVersion, ref overload, containerName);
+            }
+            finally
+            {
+                currentInjectingContainerName = string.Empty;
+                isContainerInjecting = false;
+            }
+        }
+
+        private bool ApplyUIConfigsToContainerCore<TContainer>(int chipId, string chipVersion, ref TContainer overload, string containerName) where TContainer : class
+        {
             // The chip id and version are kept in fields so that the bindings created during
             // generation register under this chip.
             currentChipId = chipId;
@@ -276,9 +290,6 @@ namespace RalsaTia.Core
                 MessageCenter.PushMessageByType("容器内元素生成失败。容器名：" + containerName, EMessageClass.Error);
                 return false;
             }
-            // Both injecting markers are cleared only after a successful generation.
-            currentInjectingContainerName = string.Empty;
-            isContainerInjecting = false;
             return true;
         }
 

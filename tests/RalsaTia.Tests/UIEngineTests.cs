@@ -105,8 +105,16 @@ namespace RalsaTia.Tests
             Assert.Empty(fixture.CommandLog);
             Assert.False(UI.IsContainerInjecting());
 
+            var ran = new[] { "shared:SharedApply:Go", "chip:ChipApply:Go", "chip:Override:Go" };
             go.PerformClick();
-            Assert.Equal(new[] { "shared:SharedApply:Go", "chip:ChipApply:Go", "chip:Override:Go" }, fixture.CommandLog);
+            Assert.Equal(ran, fixture.CommandLog);
+
+            // A failed injection ends injecting: the click still runs the commands.
+            var other = new HostPanel();
+            Assert.False(UI.InjectContainer("Nope", ref other));
+            fixture.CommandLog.Clear();
+            go.PerformClick();
+            Assert.Equal(ran, fixture.CommandLog);
 
             new HostPanel().Add(go);
             Assert.Equal("shared:Placed:Go", fixture.CommandLog.Last());
