@@ -13,8 +13,7 @@ namespace RalsaTia.Common
         /// <param name="version"></param>
         public ChipVersion(int index, int id, string version = "V1.0")
         {
-            // Index is only a position label; ChipVersionsTable numbers it from 1 when reading
-            // JSON and from 0 when adding through Update.
+            // Index is only a position label; ChipVersionsTable numbers it from 0.
             Index = index;
             Id = id;
             Version = version;

@@ -83,9 +83,8 @@ namespace RalsaTia.Common
 
                 for (int i = 0; i < item.Value.Length; i++)
                 {
-                    // Versions read from JSON are numbered from 1, while Update starts a new chip
-                    // at 0.
-                    versionList.Add(new ChipVersion(i + 1, chipId, item.Value[i]));
+                    // Versions read from JSON are numbered from 0, as Update numbers them.
+                    versionList.Add(new ChipVersion(i, chipId, item.Value[i]));
                 }
                 // TryAdd keeps the first entry for a chip ID that appears twice; later duplicates
                 // are dropped.

@@ -73,7 +73,13 @@ namespace RalsaTia.Common
         /// <summary>
         /// Get cloned object for CurrentGainStepInfoGen3To4
         /// </summary>
-        internal CurrentGainStepInfoGen3To4 Clone() => (CurrentGainStepInfoGen3To4)this.MemberwiseClone();
+        internal CurrentGainStepInfoGen3To4 Clone()
+        {
+            var clone = new CurrentGainStepInfoGen3To4() { TotalStep = TotalStep };
+            foreach (var item in GainStepMapping)
+                clone.GainStepMapping.Add(item.Key, item.Value);
+            return clone;
+        }
     }
 
     /// <summary>

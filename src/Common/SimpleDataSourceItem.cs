@@ -68,7 +68,7 @@ namespace RalsaTia.Common
         public override int GetHashCode()
         {
 
-            return base.GetHashCode();
+            return this.Data == null ? base.GetHashCode() : this.Data.GetHashCode();
         }
     }
 }

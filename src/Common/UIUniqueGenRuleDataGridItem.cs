@@ -141,14 +141,12 @@ namespace RalsaTia.Common
                  setColHeaderAction?.Invoke(dgv as T, colIndex, headerText);
              };
 
-            // Here ps[1] must still convert to a bool although its value is unused, so a missing
-            // second argument throws.
+            // Expects ps[0] as the column index alone.
             GetColumnHeaderFunc = (dgv, ps) =>
             {
                 if (!(dgv is T))
                     return string.Empty;
                 var colIndex = Convert.ToInt32(ps[0]);
-                var headerText = Convert.ToBoolean(ps[1]);
                 // This delegate is invoked without a null check, unlike the header setter.
                 return getColHeaderFunc.Invoke(dgv as T, colIndex);
             };

@@ -148,6 +148,9 @@ namespace RalsaTia.Core
             {
                 foreach (var item in matchAccessorItems.Where(x => DomainCurrent.CurrentChipModel.IsPropertyRouteVaild(x.Key)))
                 {
+                    // An accessor without a getter has nothing to write, as a missing setter does
+                    // in the forward direction.
+                    if (item.Value.Getter == null) continue;
                     object val = item.Value.Getter.Invoke(src);
                     RalsaTiaCore.SetPropertyValueByRoute(DomainCurrent.CurrentChipModel, item.Key, val);
                 }

@@ -52,9 +52,9 @@ namespace RalsaTia.Core
         {
             // Attach items are copied from the clone, so the public list matches the stored
             // config.
-            currentChipRegistersConfig = registersConfig.Clone() as ChipRegistersConfig;
+            currentChipRegistersConfig = registersConfig?.Clone() as ChipRegistersConfig;
 
-            SetAttachedRegisterItems(currentChipRegistersConfig.RegAttachItems);
+            SetAttachedRegisterItems(currentChipRegistersConfig?.RegAttachItems ?? new List<RegisterAttachItem>());
         }
 
         public static void SetCurrentChipUICommands(IEnumerable<UICommand> commands)
@@ -99,13 +99,15 @@ namespace RalsaTia.Core
         {
             //锁死界面事件
             SetRegTableEventLocker(0, true);
-
-            bool res = SetCurrentRegistersDataGridValue(regName, regIndex, beginIndex, endIndex, value);
-
-            //解锁界面事件
-            SetRegTableEventLocker(0, false);
-
-            return res;
+            try
+            {
+                return SetCurrentRegistersDataGridValue(regName, regIndex, beginIndex, endIndex, value);
+            }
+            finally
+            {
+                //解锁界面事件
+                SetRegTableEventLocker(0, false);
+            }
         }
 
         public static bool SetCurrentRegistersDataGridValue(
@@ -352,7 +354,7 @@ namespace RalsaTia.Core
             object propVal = 0;
             // One register range can feed several property routes, so every attach item is read
             // individually instead of per register.
-            foreach ( var attachItem in CurrentChipRegistersConfig.RegAttachItems )
+            foreach ( var attachItem in CurrentChipRegistersConfig?.RegAttachItems ?? new List<RegisterAttachItem>() )
             {
                 var rangeItem = attachItem.RangeItem;
                 val = RalsaTiaCore.GetRegisterValue(

@@ -142,6 +142,7 @@ namespace RalsaTia.Core
                             if (!ChipDataParser.LoadChipModelFromBuffer(mms.ToArray(), ctsEntry.FileName, out chipModel))
                             {
                                 MessageCenter.PushMessageByType("添加芯片模型失败：" + header.Name, EMessageClass.Information);
+                                return false;
                             }
 
                             header = chipModel.Header;

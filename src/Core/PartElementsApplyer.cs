@@ -97,7 +97,7 @@ namespace RalsaTia.Core
                 DomainCurrent.SetCurrentRegistersDataGrid(eObj);
                 DomainCurrent.SetCurrentRegistersDataGridEnabled(true);
             }
-            else
+            else if (instanceIndex > 0)
             {
                 SingletonInternal<MultiInstancesManager>.Instance.SetRegistersDataGrid(instanceIndex - 1, eObj);
                 SingletonInternal<MultiInstancesManager>.Instance.SetRegistersDataGridEnabled(instanceIndex - 1, true);
@@ -119,8 +119,26 @@ namespace RalsaTia.Core
 
             var reg = Define.RegsNameList[eventArgs.Column];
             // The cell text is parsed as base 16 into 16 bits; non-hex text or a value above FFFF
-            // throws here.
-            var value = Convert.ToUInt16(eventArgs.Value.ToString(), fromBase: 16);
+            // is reported and not written.
+            ushort value;
+            try
+            {
+                value = Convert.ToUInt16(eventArgs.Value.ToString(), fromBase: 16);
+            }
+            catch (Exception ex)
+            {
+                MessageCenter.PushMessageByType("寄存器表格的值无效：" + eventArgs.Value + " \r\n" + ex.Message, EMessageClass.Error);
+                // The current chip's grid shows the register again, since later writes merge into
+                // its cells.
+                if (instanceIndex == 0)
+                {
+                    DomainCurrent.SetRegTableEventLocker(0, true);
+                    DomainCurrent.CurrentUIGenerateRule.DefaultDataGridRule.DataGridSetCellValueMethod?.Invoke(sender, eventArgs.Column, eventArgs.Row,
+                        string.Format("{0:X4}", DomainCurrent.CurrentChipModel.GetRegisterValue(reg, eventArgs.Row, 15, 0)));
+                    DomainCurrent.SetRegTableEventLocker(0, false);
+                }
+                return;
+            }
 
             if (instanceIndex == 0)
             {
@@ -128,7 +146,7 @@ namespace RalsaTia.Core
                 // register value.
                 RalsaTiaCore.SetRegisterValue(DomainCurrent.CurrentChipModel, eventArgs.Row, reg, 0, 15, value);
             }
-            else
+            else if (instanceIndex > 0)
             {
                 var chip = SingletonInternal<MultiInstancesManager>.Instance.GetChipModelByIndex(instanceIndex - 1);
                 var regSet = SingletonInternal<MultiInstancesManager>.Instance.GetRegisterViewByIndex(instanceIndex - 1);

@@ -105,21 +105,24 @@ namespace RalsaTia.Core
         internal static bool SwitchChip(int chipId, string version)
         {
             var model = DataContainer.GetChipModel(chipId, version);
-            // The register config is optional. When it is null, the previously set register config
-            // stays current.
+            // The register config is optional. When it is null, the chip has no current register
+            // config.
             var regConfig = DataContainer.GetChipRegisterConfig(chipId, version);
             if (model == null)
             {
                 MessageCenter.PushMessageByType($"切换芯片时未能找到芯片模型或芯片寄存器配置对象 ChipID:{chipId} Version:{version}", EMessageClass.Error);
                 return false;
             }
-            // The model is set before the UI configs are checked, so a failure later in the switch
-            // leaves the new model in place alongside the old UI state.
-            DomainCurrent.SetCurrentChipModel(model);
-            if (regConfig != null)
+            // The UI configs are checked before anything is set, so a failed switch leaves the
+            // previous chip current.
+            if (!InitUIConfigs(chipId, version))
             {
-                DomainCurrent.SetCurrentChipRegistersConfigs(regConfig);
+                MessageCenter.PushMessageByType($"获取UI配置出现了异常 ChipID:{chipId} Version:{version}", EMessageClass.Error);
+                return false;
             }
+
+            DomainCurrent.SetCurrentChipModel(model);
+            DomainCurrent.SetCurrentChipRegistersConfigs(regConfig);
 
             // A missing gamma config is logged but does not fail the switch, unlike a missing
             // model or missing UI config.
@@ -131,12 +134,6 @@ namespace RalsaTia.Core
             else
             {
                 DomainCurrent.SetCurrentGammaConfigs(gammaConfigs);
-            }
-
-            if (!InitUIConfigs(chipId, version))
-            {
-                MessageCenter.PushMessageByType($"获取UI配置出现了异常 ChipID:{chipId} Version:{version}", EMessageClass.Error);
-                return false;
             }
 
             DataContainer.GetChipDataInteropsMap(chipId, version, out var conversionsMap);
@@ -519,8 +516,8 @@ namespace RalsaTia.Core
                     // 找到目标属性路由对应的寄存器
                     var regConfig = DomainCurrent.CurrentChipRegistersConfig;
                     // If no interop exists, the first register binding for the route is used. When
-                    // there is none, only the property below is updated.
-                    var attachItem = regConfig.RegAttachItems.FirstOrDefault(x => x.Route == route);
+                    // there is none, or no register config, only the property below is updated.
+                    var attachItem = regConfig?.RegAttachItems.FirstOrDefault(x => x.Route == route);
                     if (attachItem != null)
                     {
                         ushort curVal = chipModel.GetRegisterValue(attachItem.RangeItem.RegisterType, attachItem.RangeItem.RegisterIndex, (byte)attachItem.RangeItem.BitRange.Max, (byte)attachItem.RangeItem.BitRange.Min);

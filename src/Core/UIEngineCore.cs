@@ -72,10 +72,7 @@ namespace RalsaTia.Core
             foreach (IUIEngineConstructorRule ctrorRule in ConstructorRules)
             {
                 useGenRule = new UIGenerateRule(ctrorRule.Name, ctrorRule.ConstructorRuleCommonSettingItem);
-                // ToDictionary throws ArgumentException when one rule has two GenItems with the
-                // same ControlName. Duplicates can therefore only be skipped between items that
-                // reach the loop below.
-                IEnumerable<KeyValuePair<string, UIGenerateRuleItem>> genRuleItems = ctrorRule.GenItems.ToDictionary(x => x.ControlName).Select(x => new KeyValuePair<string, UIGenerateRuleItem>(x.Key, CastToGenerateRuleItem(x.Value)));
+                IEnumerable<KeyValuePair<string, UIGenerateRuleItem>> genRuleItems = ctrorRule.GenItems.Select(x => new KeyValuePair<string, UIGenerateRuleItem>(x.ControlName, CastToGenerateRuleItem(x)));
                 foreach (KeyValuePair<string, UIGenerateRuleItem> ruleItemKV in genRuleItems)
                 {
                     // The first item under a key wins. Later ones are reported and dropped.
@@ -215,7 +212,7 @@ namespace RalsaTia.Core
                 default:
                     // Any other layout uses the element's own dock, padding and absolute position.
                     // A width or height of 0 or less falls back to the default size.
-                    commonSetting.DockMethod.Invoke(eObj, e.Dock);
+                    commonSetting.DockMethod?.Invoke(eObj, e.Dock);
                     ew = e.Width > 0 ? e.Width : ew;
                     eh = e.Height > 0 ? e.Height : eh;
                     commonSetting.SetAnchorsMethod?.Invoke(eObj, e.Anchors);

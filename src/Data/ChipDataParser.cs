@@ -157,14 +157,18 @@ namespace RalsaTia.Data
       ChipModel model = null;
 
       //解析芯片头部
+      // FindBlock throws for a missing block, so a template without one is rejected first.
+      if (!script.DefBlocks.Exists(x => x.Tag == "chipheader"))
+        return false;
       var header = script.FindBlock("chipheader") as DefBlock;
       var chipHeader = ParseChipHeader(header.Definitions);
       model = new ChipModel(chipHeader);
 
       //默认参数块
-      RegChipModelPropertiesByDefBlock(model, script, "infos_base");
-      RegChipModelPropertiesByDefBlock(model, script, "params_recvcard_cap");
-      RegChipModelPropertiesByDefBlock(model, script, "params_extendproperty");
+      if (!RegChipModelPropertiesByDefBlock(model, script, "infos_base")
+          || !RegChipModelPropertiesByDefBlock(model, script, "params_recvcard_cap")
+          || !RegChipModelPropertiesByDefBlock(model, script, "params_extendproperty"))
+        return false;
 
       //注册其它块
       RegChipModelOtherProperties(model, script);
@@ -181,6 +185,8 @@ namespace RalsaTia.Data
     /// <returns></returns>
     static bool RegChipModelPropertiesByDefBlock(ChipModel chipModel, DSLScript script, string tagName)
     {
+      if (!script.DefBlocks.Exists(x => x.Tag == tagName))
+        return false;
       var defBlock = script.FindBlock(tagName) as DefBlock;
       // Replaces any map already held under this tag.
       chipModel.PropertyMapField[defBlock.Tag] = new PropertiesMap();

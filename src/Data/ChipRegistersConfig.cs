@@ -90,15 +90,15 @@ namespace RalsaTia.Data
       RegAttachItems.Clear();
       if (!ChipDSLParser.ParseLines(lines, out DSLScript script, name))
         return false;
-      // The script must contain a "regvalues_default" block; if it is missing, the cast gives null
-      // and the next line throws.
+      // The script must contain a "regvalues_default" and an "attach_properties" block; FindBlock
+      // throws for a missing one, so such a file is rejected first.
+      if (!script.RegistersBlocks.Exists(x => x.Tag == "regvalues_default") || !script.AttachRegItemsBlocks.Exists(x => x.Tag == "attach_properties"))
+        return false;
       var defValsBlock = script.FindBlock("regvalues_default") as RegistersBlock;
       DefaultValuesProcessor(defValsBlock.Registers);
       MessageCenter.PushMessageByType(string.Format("默认寄存器配置读取完毕：寄存器组数：{0}", defValsBlock.Registers.Count),
                                       EMessageClass.Information);
 
-      // The "attach_properties" block is required in the same way; a missing block throws rather
-      // than returning false.
       var attachRetItemsBlock = script.FindBlock("attach_properties") as AttachRegItemsBlock;
       RegAttachItems.AddRange(attachRetItemsBlock.RegisterAttachItems);
       MessageCenter.PushMessageByType(string.Format("寄存器对属性映射项读取完毕：项数：{0}", attachRetItemsBlock.RegisterAttachItems.Count),

@@ -278,8 +278,9 @@ namespace RalsaTia.Data
         /// <returns></returns>
         public static UIGenerateRule GetUIGenerateRule(string ruleName)
         {
+            // A rule no host registered gives null, which callers report.
             if (!_ShardUIGenerateRules.ContainsKey(ruleName))
-                throw Exceptions.KeyNotFound("寻找的公式算子Key不存在", ruleName);
+                return null;
             return _ShardUIGenerateRules[ruleName];
         }
         /// <summary>
@@ -429,11 +430,11 @@ namespace RalsaTia.Data
         public static void RegistChipDataInteropItems(List<ChipConvertersItem> chipConvertersItems)
         {
             // Any failure, such as a duplicate Item1 route inside one item making ToDictionary
-            // throw, stops the loop and is only logged: items before it stay registered, later
-            // ones are skipped, and the caller sees no exception.
-            try
+            // throw, skips that item and is logged as an error; the other items are registered,
+            // and the caller sees no exception.
+            foreach (var chipConvertItem in chipConvertersItems)
             {
-                foreach (var chipConvertItem in chipConvertersItems)
+                try
                 {
                     var k = new ChipVersionKey(chipConvertItem.ChipId, chipConvertItem.ChipVersion);
                     var map = chipConvertItem._ConvFunctionTuples.ToDictionary(t => t.Item1, t =>
@@ -444,13 +445,11 @@ namespace RalsaTia.Data
                     MessageCenter.PushMessageByType(
                         string.Format("添加芯片属性交互数据集 芯片键：{0} 数据交互条数：{1}", k, map.Count), EMessageClass.Information);
                 }
-            }
-            catch (Exception ex)
-            {
-                // The error is pushed with the Information class, so it is not separated from
-                // ordinary registration messages.
-                MessageCenter.PushMessageByType("注册芯片数据交互发生了错误：\r\nSource：" + ex.Source
-                    + "\r\nMessage：" + ex.Message, EMessageClass.Information);
+                catch (Exception ex)
+                {
+                    MessageCenter.PushMessageByType("注册芯片数据交互发生了错误：\r\nSource：" + ex.Source
+                        + "\r\nMessage：" + ex.Message, EMessageClass.Error);
+                }
             }
         }
         /// <summary>

@@ -452,6 +452,7 @@ namespace RalsaTia.Data {
                 throw Exceptions.ArgumentOutOfRange("寄存器不能设置小于1的大小", "int count");
             }
             m_Registers = new HexRGBVItem[count];
+            m_Size = count;
         }
 
         //--

@@ -39,11 +39,14 @@ namespace RalsaTia.Data
       var rangeItemBuffer=StringUtils.GetContentBetweenBracketsBuffer(splits[1],'[',']');
       var rangeItemBuffers=rangeItemBuffer.Split(',');
 
-      // Fewer than four comma-separated values throws IndexOutOfRangeException, and non-numeric
-      // values throw FormatException; only the colon count is reported through the message centre.
-      var rangeItem = new RegisterRangeItem(rangeItemBuffers[0], int.Parse(rangeItemBuffers[1]),
-                                            byte.Parse(rangeItemBuffers[2]),
-                                            byte.Parse(rangeItemBuffers[3]));
+      // Fewer than four comma-separated values or a non-numeric value are rejected as well.
+      if (rangeItemBuffers.Length < 4 || !int.TryParse(rangeItemBuffers[1], out var regIndex)
+          || !byte.TryParse(rangeItemBuffers[2], out var bitMin) || !byte.TryParse(rangeItemBuffers[3], out var bitMax))
+      {
+        MessageCenter.PushMessageByType("无效的寄存器关联项字符串", EMessageClass.Error);
+        return false;
+      }
+      var rangeItem = new RegisterRangeItem(rangeItemBuffers[0], regIndex, bitMin, bitMax);
 
       attachItem = new RegisterAttachItem(splits[0], rangeItem);
 

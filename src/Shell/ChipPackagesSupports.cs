@@ -75,6 +75,11 @@ namespace RalsaTia.Shell
             using (var zfile = ZipFile.Read(ms))
             {
                 var entry = zfile.Entries.FirstOrDefault(x => x.FileName.EndsWith(".ct"));
+                if (entry == null)
+                {
+                    MessageCenter.PushMessageByType("芯片bin文件校验失败：" + binFileName, EMessageClass.Information);
+                    return false;
+                }
                 using (MemoryStream ms1 = new MemoryStream())
                 {
                     entry.Extract(ms1);
@@ -101,7 +106,7 @@ namespace RalsaTia.Shell
             //步骤1:取出Bin文件缓冲区
             try
             {
-                using (FileStream fs = new FileStream(binFileName, FileMode.Open))
+                using (FileStream fs = new FileStream(binFileName, FileMode.Open, FileAccess.Read))
                 {
                     long length = fs.Length;
                     byte[] buffer = new byte[length];
@@ -135,8 +140,8 @@ namespace RalsaTia.Shell
                 Directory.CreateDirectory(projectName);
             }
             using (MemoryStream ms = new MemoryStream(buffer))
+            using (ZipFile zfile = ZipFile.Read(ms))
             {
-                ZipFile zfile = ZipFile.Read(ms);
                 string baseDir = Path.GetFullPath(projectName);
                 if (!baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
                 {

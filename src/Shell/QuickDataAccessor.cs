@@ -215,7 +215,7 @@ namespace RalsaTia.Shell
             if (!this.CheckCustomObjectVaild(src)) return false;
             CustomObjectComponent customObjectComponent;
             if (SingletonInternal<ChipDomainCustomObjectStorage>.Instance.GetCustomObjectComponent(src.GetType(), out customObjectComponent))
-                return customObjectComponent.RecvcardSynchronizationBack(src, routes.Length == 0 ? null : routes);
+                return customObjectComponent.RecvcardSynchronizationBack(src, routes == null || routes.Length == 0 ? null : routes);
             return false;
         }
         /// <summary>
@@ -229,7 +229,7 @@ namespace RalsaTia.Shell
             if (!this.CheckCustomObjectVaild(src)) return false;
             CustomObjectComponent customObjectComponent;
             if (SingletonInternal<ChipDomainCustomObjectStorage>.Instance.GetCustomObjectComponent(src.GetType(), out customObjectComponent))
-                return customObjectComponent.SynchronizationForward(src, routes.Length == 0 ? null : routes);
+                return customObjectComponent.SynchronizationForward(src, routes == null || routes.Length == 0 ? null : routes);
             return false;
         }
         /// <summary>

@@ -198,10 +198,10 @@ namespace RalsaTia.Shell
 
                 if (SingletonInternal<InternalResource>.Instance.ImportChipPackageFromBin(chipBinFileName, out chipHeader))
                 {
-                    // Slashes in the chip name become '&' so the name stays a single file name
-                    // instead of creating subfolders. For example "A/B" gives "A&B.bin". An
-                    // existing file of that name is overwritten.
-                    string destFileName = System.IO.Path.Combine(DefineDirectories.DefaultChipPackagesDir, chipHeader.Name.Replace('/', '&') + ".bin");
+                    // Both kinds of slash in the chip name become '&' so the name stays a single
+                    // file name instead of creating subfolders. For example "A/B" gives "A&B.bin".
+                    // An existing file of that name is overwritten.
+                    string destFileName = System.IO.Path.Combine(DefineDirectories.DefaultChipPackagesDir, chipHeader.Name.Replace('\\', '&').Replace('/', '&') + ".bin");
 
                     System.IO.File.Copy(chipBinFileName, destFileName, true);
 
@@ -263,9 +263,9 @@ namespace RalsaTia.Shell
 
             chipHeader = null;
 
-            // This uses the same '/' to '&' mapping as the cloud folder names, so the path is
+            // This uses the same slash to '&' mapping as the cloud folder names, so the path is
             // ChipPkgPath/<name>/<version>.bin.
-            chipName = chipName.Replace('/', '&');
+            chipName = chipName.Replace('\\', '&').Replace('/', '&');
 
             // Info: 注意命名规范，防止重复命名库覆盖
             var path = System.IO.Path.Combine(Common.ChipDomainWeb.OSS.GetStoredInfo("ChipPkgPath"), chipName, chipVersion + ".bin");
@@ -351,7 +351,7 @@ namespace RalsaTia.Shell
             // gets past the header check.
             SyncCloudAndLocalChipDownloadPath();
 
-            return true;
+            return putResult;
         }
 
         /// <summary>

@@ -21,9 +21,8 @@ namespace RalsaTia.Shell
             get { return this.m_Value; }
             set 
             {
-                // IsVaildValue tests the stored value, not the incoming one, so a setter whose
-                // stored default is not ushort or byte rejects every value, including valid ones.
-                if (!this.IsVaildValue) MessageCenter.PushMessageByType("设置的寄存器值无效", EMessageClass.Error);
+                // Only an incoming ushort or byte is stored.
+                if (!(value is ushort || value is byte)) MessageCenter.PushMessageByType("设置的寄存器值无效", EMessageClass.Error);
                 else this.m_Value = value;
             }
         }

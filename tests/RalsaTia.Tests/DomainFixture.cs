@@ -33,6 +33,12 @@ namespace RalsaTia.Tests
             foreach (var name in new[] { "chipfile.ct", "registers", "ramtable.ram" })
                 File.Copy(Path.Combine(PackageDir, name), Path.Combine(BrokenDir, name));
 
+            // Chips that load with a part changed: NoRegs's registers file lacks its bindings, NoRule
+            // names a UI rule no host registers, BareUI names the rule without a dock method.
+            Variant("NoRegs", 0x3C, "registers", "def attach_properties", "def other_properties");
+            Variant("NoRule", 0x3D, "uidesigner", "\"TestRule\"", "\"NoRule\"");
+            Variant("BareUI", 0x3E, "uidesigner", "\"TestRule\"", "\"BareRule\"");
+
             ChipDomainShellServices.AddChipDomainMessageHandler(msg => Messages.Add(msg.Message));
             try { ChipDomainShellServices.SwitchCurrentChip(ChipId, Version); }
             catch (Exception ex) { SwitchBeforeStart = ex; }
@@ -40,7 +46,7 @@ namespace RalsaTia.Tests
             PrepareResources();
             ChipDomainShellServices.UseResource(s => s.InternalResDir = ResourceDir);
             ChipDomainShellServices.UseSharedResource(s => s.SharedDir = SharedDir);
-            ChipDomainShellServices.UseUIEngine(s => s.RegistUIEngineConstructorRule<TestUIRule>());
+            ChipDomainShellServices.UseUIEngine(s => { s.RegistUIEngineConstructorRule<TestUIRule>(); s.RegistUIEngineConstructorRule<BareUIRule>(); });
             RegisterUIParts();
             RegisterHostParts();
             ChipDomainShellServices.Start();
@@ -62,6 +68,15 @@ namespace RalsaTia.Tests
 
         /// <summary>Host parts registered before Start (host plug-in tests).</summary>
         partial void RegisterHostParts();
+
+        private void Variant(string name, int id, string file, string from, string to)
+        {
+            var dir = Path.Combine(ResourceDir, "chippackages", name);
+            CopyDir(PackageDir, dir);
+            var ct = Path.Combine(dir, "chipfile.ct");
+            File.WriteAllText(ct, File.ReadAllText(ct).Replace("Name:TestChip", "Name:" + name).Replace("ChipId:0x1A", "ChipId:0x" + id.ToString("X2")));
+            File.WriteAllText(Path.Combine(dir, file), File.ReadAllText(Path.Combine(dir, file)).Replace(from, to));
+        }
 
         public static void CopyDir(string from, string to)
         {

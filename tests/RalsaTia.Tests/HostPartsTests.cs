@@ -86,6 +86,9 @@ namespace RalsaTia.Tests
             Assert.True(Accessor.CustomObjectSynchronizationForward(card, "gamma/Brightness"));
             Assert.Equal(100, Accessor.GetCurrentChipPropertyValue<int>("gamma/Brightness"));
             Assert.Equal(16, Accessor.GetCurrentChipPropertyValue<int>("gamma/Contrast"));
+            // A null route list syncs every route back into the object.
+            Assert.True(Accessor.CustomObjectSynchronizationBackward(card, null));
+            Assert.Equal((100, 16), (card.Bright, card.Contrast));
 
             object boxed = card;
             Accessor.SetCustomObjectPropertyValue(ref boxed, "Caption", "front");

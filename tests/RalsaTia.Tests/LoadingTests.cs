@@ -58,6 +58,22 @@ namespace RalsaTia.Tests
         }
 
         [Fact]
+        public void SwitchCurrentChip_WithoutUIRuleFails_WithoutRegisterConfigSetsPropertiesAlone()
+        {
+            Assert.True(ChipDomainShellServices.SwitchCurrentChip(DomainFixture.ChipId, DomainFixture.Version));
+            // NoRule's UI rule is not registered: the switch fails and TestChip stays current.
+            Assert.False(ChipDomainShellServices.SwitchCurrentChip(0x3D, DomainFixture.Version));
+            Assert.Contains("TestChip", ChipDomainShellServices.CurrentChipInfo);
+
+            // NoRegs has no register config, so TestChip's bindings no longer apply.
+            Assert.True(ChipDomainShellServices.SwitchCurrentChip(0x3C, DomainFixture.Version));
+            var accessor = ChipDomainShellServices.DataAccessor;
+            accessor.SetCurrentChipPropertyValue<int>(s => { s.Route = "gamma/Brightness"; s.Value = 77; });
+            Assert.Equal(77, accessor.GetCurrentChipPropertyValue<int>("gamma/Brightness"));
+            Assert.True(ChipDomainShellServices.SwitchCurrentChip(DomainFixture.ChipId, DomainFixture.Version));
+        }
+
+        [Fact]
         public void ErrorPaths_SwitchBeforeStartThrows_IncompletePackageIsSkipped()
         {
             Assert.IsType<InvalidOperationException>(fixture.SwitchBeforeStart);

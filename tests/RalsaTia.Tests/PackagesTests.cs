@@ -112,6 +112,10 @@ namespace RalsaTia.Tests
 
                 var bucket = Directory.CreateDirectory(Path.Combine(root, "your-bucket-name")).FullName;
                 Assert.True(ChipDomainShellServices.Cloud.IsCloudEnable);
+                // A put that fails (a folder stands where the package goes) is no upload.
+                var blocked = Directory.CreateDirectory(Path.Combine(bucket, "ChipToolChainFileServer", "chippackages", "TestChip", "V5.0.bin")).FullName;
+                Assert.False(Versions.UploadChipPackageToCloud(bin, out _));
+                Directory.Delete(blocked);
                 Assert.True(Versions.UploadChipPackageToCloud(bin, out var header));
                 var server = Path.Combine(bucket, "ChipToolChainFileServer");
                 Assert.Equal(File.ReadAllBytes(bin), File.ReadAllBytes(Path.Combine(server, "chippackages", "TestChip", "V5.0.bin")));
@@ -153,6 +157,9 @@ namespace RalsaTia.Tests
             Assert.False(Packages.ChipProjectToPackageBinFile(empty, temp));
             File.WriteAllText(Path.Combine(empty, "chipfile.ct"), "[notachipfile]\n");
             Assert.False(Packages.ChipProjectToPackageBinFile(empty, temp));
+            // A template without one of its required blocks.
+            File.WriteAllText(Path.Combine(empty, "chipfile.ct"), File.ReadAllText(Path.Combine(fixture.PackageDir, "chipfile.ct")).Replace("def params_recvcard_cap", "def other_cap"));
+            Assert.False(Packages.ChipProjectToPackageBinFile(empty, temp));
             Assert.Empty(Directory.GetFiles(temp));
 
             var wrongKey = Path.Combine(temp, "wrongkey.bin");
@@ -166,6 +173,7 @@ namespace RalsaTia.Tests
 
             var evil = Path.Combine(temp, "evil.bin");
             File.WriteAllBytes(evil, Des("RTchipPk", ZipOf("../evil.txt")));
+            Assert.False(Packages.CheckChipBin(evil, out _));
             Assert.False(Packages.BinFileExtractToProject(evil, Path.Combine(temp, "out")));
             Assert.False(File.Exists(Path.Combine(temp, "out", "evil.txt")));
         }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using RalsaTia.Common;
 using RalsaTia.Shell;
@@ -69,6 +70,24 @@ namespace RalsaTia.Tests
             Assert.Equal(new[] { "C1", "Box" }, custom.Controls.Select(c => c.Name));
             Assert.Equal(new[] { "Inner", "InnerText" }, box.Controls.Select(c => c.Name));
             Assert.IsType<HostButton>(box.Controls[0]);
+
+            // A rule without a dock method still places Custom elements.
+            Assert.True(ChipDomainShellServices.SwitchCurrentChip(0x3E, DomainFixture.Version));
+            Inject("Custom");
+            Bounds(Element<HostTextBox>("Custom", "C1"), 5, 6, 120, 30);
+            Assert.Equal(EDockStyle.None, Element<HostTextBox>("Custom", "C1").Dock);
+            Assert.True(ChipDomainShellServices.SwitchCurrentChip(DomainFixture.ChipId, DomainFixture.Version));
+        }
+
+        [Fact]
+        public void HostHelpers_HeaderLookupTakesTheColumnAlone_DataSourceItemsHashByData()
+        {
+            var grid = new HostDataGrid { Columns = { "Index", "R" } };
+            var gridItem = new TestUIRule().GenItems.OfType<UIUniqueGenRuleDataGridItem<HostDataGrid>>().Single();
+            Assert.Equal("R", gridItem.GetColumnHeaderFunc(grid, 1));
+
+            var items = new HashSet<SimpleDataSourceItem> { new SimpleDataSourceItem("a", 5) };
+            Assert.Contains(new SimpleDataSourceItem("b", 5), items);
         }
 
         [Fact]
@@ -131,6 +150,9 @@ namespace RalsaTia.Tests
 
             grid.EditCell(1, 0, "0142");
             Assert.Equal(0x0142, Data.GetCurrentChipRegisters()[0].r);
+            // Text that is not hex is not written, and the cell shows the register again.
+            grid.EditCell(1, 0, "XYZ");
+            Assert.Equal(("0142", 0x0142), (grid.Rows[0][1], (int)Data.GetCurrentChipRegisters()[0].r));
             Assert.Equal(0x42, Data.GetCurrentChipPropertyValue<int>("gamma/Brightness"));
             Assert.Equal((ushort)43, Data.GetCurrentChipPropertyValue<ushort>("gamma/Scaled"));
             // Enabled is bit 15 of B[0]: clearing the cell clears the property and stays cleared.

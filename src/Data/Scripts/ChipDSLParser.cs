@@ -38,7 +38,7 @@ namespace RalsaTia.Data.Scripts
                 throw Exceptions.ArgumentNull("Enumerable<string> lines", $"枚举器为空");
 
             // 预解析，通过首行声明判定文件是否可能为合法脚本.
-            if (!IsVaildChipFileLinesByOneLine(lines.First().Trim()))
+            if (!IsVaildChipFileLinesByOneLine((lines.FirstOrDefault() ?? string.Empty).Trim()))
             {
                 return false;
             }
@@ -188,7 +188,7 @@ namespace RalsaTia.Data.Scripts
                 // 当RESULT行匹配时
                 if (i.Contains("="))
                 {
-                    var splitArray = i.Split('=');
+                    var splitArray = i.Split(new[] { '=' }, 2);
                     if (i.StartsWith("RESULT"))
                     {
                         block.ResultExpression = splitArray[1].Trim(' ', '\t');

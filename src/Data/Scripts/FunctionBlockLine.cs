@@ -23,7 +23,8 @@ namespace RalsaTia.Data.Scripts
                 throw Exceptions.ArgumentNull("string line", $"传入的语句为空");
 
             //如果以["local"]开头，则我们认为此语句为局部变量声明语句
-            var splitArray = line.Split('=');
+            // Only the first '=' splits the line, so the expression keeps any '=' of its own.
+            var splitArray = line.Split(new[] { '=' }, 2);
             left = (splitArray[0]).Trim(' ', '\t');
             right = (splitArray[1]).Trim(' ', '\t');
             m_IsLocalVarableDefineExpression = left.StartsWith("local");

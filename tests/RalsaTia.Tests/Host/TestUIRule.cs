@@ -46,4 +46,18 @@ namespace RalsaTia.Tests.Host
             new UIUniqueGenRuleItem<PART_REGISTERS_INST0>(),
         };
     }
+
+    /// <summary>
+    /// The host's UI rule "BareRule": TestRule's controls, with no dock method.
+    /// </summary>
+    public sealed class BareUIRule : IUIEngineConstructorRule
+    {
+        public string Name => "BareRule";
+
+        public ChipUIEngineCommonSettingItem ConstructorRuleCommonSettingItem { get; } = new ChipUIEngineCommonSettingItem()
+            .SetIdentifyMethods<HostControl>((c, id) => c.Name = id?.ToString(), c => c.Name)
+            .SetBoundsMethods<HostControl>((c, x, y) => { c.X = x; c.Y = y; }, (c, w, h) => { c.Width = w; c.Height = h; });
+
+        public IEnumerable<IUIUniqueGenRuleItem> GenItems { get; } = new TestUIRule().GenItems;
+    }
 }

@@ -12,5 +12,6 @@ k:Const,2
 end
 def func
 local half = bri / k
-RESULT = half + 10
+// the comparison's '=' stays in the expression
+RESULT = IIF(k = 2, half + 10, 0)
 end
