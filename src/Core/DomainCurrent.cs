@@ -65,9 +65,8 @@ namespace RalsaTia.Core
 
         public static void SetCurrentGammaConfigs(GammaDataConfigs gammaCfgs)
         {
-            if ( gammaCfgs == null ) { throw Diagnostics.Exceptions.ArgumentNull("gammaCfgs", "gamma配置项无效"); }
-
-            currentGammaConfigs = gammaCfgs.Clone() as GammaDataConfigs;
+            // A null config leaves the current chip without one.
+            currentGammaConfigs = gammaCfgs?.Clone() as GammaDataConfigs;
         }
 
         /// <summary>
@@ -240,7 +239,7 @@ namespace RalsaTia.Core
             var rule = DataContainer.GetUIGenerateRule(CurrentChipUIRuleName)?.DefaultDataGridRule;
             if ( rule == null ) { return false; }
             HexRGBVItem[] values = items.ToArray();
-            if ( currentRegisterDataGrid != null &&
+            if ( currentRegisterDataGrid != null && CurrentRegisterDataGridEnabled &&
                 rule.DataGridRowsCountAct(currentRegisterDataGrid) > 0 
                 )
             {
@@ -256,8 +255,8 @@ namespace RalsaTia.Core
                             String.Format("{0:X4}", values[i].b));
                 }
             }
-            // The model is updated even when there is no grid or it has no rows, but a missing UI
-            // rule returns false before anything changes.
+            // The model is updated even when there is no enabled grid or it has no rows, but a
+            // missing UI rule returns false before anything changes.
             var noException = CurrentChipModel.SetAllRegisters(items);
 
             #region 更新参数到ChipModel

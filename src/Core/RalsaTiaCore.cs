@@ -123,21 +123,22 @@ namespace RalsaTia.Core
 
             DomainCurrent.SetCurrentChipModel(model);
             DomainCurrent.SetCurrentChipRegistersConfigs(regConfig);
+            // The register grid shown so far belongs to the previous chip; it takes writes again
+            // once a container with a grid is injected.
+            DomainCurrent.SetCurrentRegistersDataGridEnabled(false);
 
             // A missing gamma config is logged but does not fail the switch, unlike a missing
-            // model or missing UI config.
+            // model or missing UI config; the chip then has no current gamma config.
             var gammaConfigs = DataContainer.GetGammaDataConfigs(chipId, version);
             if (gammaConfigs == null)
             {
                 MessageCenter.PushMessageByType($"获取gamma配置出现了异常 ChipID:{chipId} Version:{version}", EMessageClass.Error);
             }
-            else
-            {
-                DomainCurrent.SetCurrentGammaConfigs(gammaConfigs);
-            }
+            DomainCurrent.SetCurrentGammaConfigs(gammaConfigs);
 
             DataContainer.GetChipDataInteropsMap(chipId, version, out var conversionsMap);
             if (conversionsMap != null) DomainCurrent.SetCurrentChipDataInterops(conversionsMap);
+            else DomainCurrent.CurrentDataInterops.Clear();
 
             return true;
         }

@@ -303,10 +303,10 @@ namespace RalsaTia.Data
         public static UIConfigData GetChipUIConfigs(int chipId, string chipVersion)
         {
             var k = new ChipVersionKey(chipId, chipVersion);
-            // A missing UI config throws, unlike the gamma and register configs, which return
-            // null.
+            // A missing UI config gives null, as the gamma and register configs do; the switch
+            // reports it.
             if (!_ChipUIConfigsMap.ContainsKey(k))
-                throw Exceptions.KeyNotFound("寻找的UI配置对象Key不存在", k.ToString());
+                return null;
             return _ChipUIConfigsMap[k];
         }
         #endregion

@@ -26,8 +26,8 @@ namespace RalsaTia.Shell
             }
 
             // 尝试取得项目名
-            string projectName = chipHeader.Name.Replace('/', '&');
-            string versionString = chipHeader.Version.Replace('/','&');
+            string projectName = chipHeader.Name.Replace('\\', '&').Replace('/', '&');
+            string versionString = chipHeader.Version.Replace('\\', '&').Replace('/','&');
             string outputBinFileName = Path.Combine(outputDir, projectName + "_" + versionString + ".bin");
             string cacheFileName = DefineDirectories.ChipCacheFileName;
             if (!Directory.Exists(DefineDirectories.ChipDomainCacheDir))
@@ -157,8 +157,8 @@ namespace RalsaTia.Shell
                         return false;
                     }
                 }
-                //步骤3：提取zip流中的文件到指定文件夹
-                zfile.ExtractAll(projectName);
+                //步骤3：提取zip流中的文件到指定文件夹（已有的文件被替换）
+                zfile.ExtractAll(projectName, ExtractExistingFileAction.OverwriteSilently);
             }
             return true;
         }

@@ -159,10 +159,9 @@ namespace RalsaTia.Shell
         {
             DataSetter<T> dataSetter = new DataSetter<T>();
             setterContext?.Invoke(dataSetter);
-            // Always reports true; it does not return a result from the core, so a bad route is
-            // not signalled here.
             RalsaTiaCore.SetPropertyValueByRoute(DomainCurrent.CurrentChipModel, dataSetter.Route, dataSetter.Value);
-            return true;
+            // A route the current chip lacks was not written.
+            return DomainCurrent.CurrentChipModel.IsPropertyRouteVaild(dataSetter.Route);
         }
         /// <summary>
         /// 获取当前芯片模型对象的寄存器值

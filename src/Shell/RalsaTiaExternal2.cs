@@ -315,6 +315,9 @@ namespace RalsaTia.Shell
                 return false;
             }
 
+            // The cloud's lists are read first, so the sync below keeps what others uploaded.
+            InitCloudChipVersionsTable();
+
             string chipPath = Common.ChipDomainWeb.OSS.GetStoredInfo("ChipPkgPath");
             // Both kinds of slash become '&' here so the header name forms one folder level under
             // ChipPkgPath.

@@ -34,8 +34,10 @@ namespace RalsaTia.Tests
                 File.Copy(Path.Combine(PackageDir, name), Path.Combine(BrokenDir, name));
 
             // Chips that load with a part changed: NoRegs's registers file lacks its bindings, NoRule
-            // names a UI rule no host registers, BareUI names the rule without a dock method.
+            // names a UI rule no host registers, BareUI names the rule without a dock method, NoRam's RAM
+            // table is not one, so its UI config is never read.
             Variant("NoRegs", 0x3C, "registers", "def attach_properties", "def other_properties");
+            Variant("NoRam", 0x3F, "ramtable.ram", "[novaramtable]", "[broken]");
             Variant("NoRule", 0x3D, "uidesigner", "\"TestRule\"", "\"NoRule\"");
             Variant("BareUI", 0x3E, "uidesigner", "\"TestRule\"", "\"BareRule\"");
 

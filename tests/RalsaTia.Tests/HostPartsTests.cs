@@ -106,6 +106,11 @@ namespace RalsaTia.Tests
             Assert.Equal(7, Accessor.GetCurrentChipRegisters()[1].vr);
             Assert.Equal(75, ChipDataAccessor.Proto.GetPropertyValue<int>(Level));
             Assert.Equal(70, Accessor.GetCurrentChipPropertyValue<int>(Level));
+
+            // A chip without interops does not run this chip's getter.
+            Assert.True(ChipDomainShellServices.SwitchCurrentChip(0x3E, V));
+            Assert.True(Accessor.SetCurrentChipRegisters(Accessor.GetCurrentChipRegisters()));
+            Assert.Equal(0, Accessor.GetCurrentChipPropertyValue<int>(Level));
         }
 
         [Fact]
@@ -117,6 +122,10 @@ namespace RalsaTia.Tests
             var toSet = new HostGamma(1m);
             Assert.True(Accessor.SetGamma(toSet));
             Assert.Same(toSet, fixture.GammaSet);
+
+            // A chip without a gamma config has none current.
+            Assert.True(ChipDomainShellServices.SwitchCurrentChip(0x3E, V));
+            Assert.False(Accessor.GetGamma(out _));
         }
 
         [Fact]

@@ -64,6 +64,8 @@ namespace RalsaTia.Tests
             // NoRule's UI rule is not registered: the switch fails and TestChip stays current.
             Assert.False(ChipDomainShellServices.SwitchCurrentChip(0x3D, DomainFixture.Version));
             Assert.Contains("TestChip", ChipDomainShellServices.CurrentChipInfo);
+            // NoRam is loaded without a UI config: the switch fails the same way.
+            Assert.False(ChipDomainShellServices.SwitchCurrentChip(0x3F, DomainFixture.Version));
 
             // NoRegs has no register config, so TestChip's bindings no longer apply.
             Assert.True(ChipDomainShellServices.SwitchCurrentChip(0x3C, DomainFixture.Version));

@@ -50,6 +50,8 @@ namespace RalsaTia.Tests
                 Assert.Equal(files, archive.Entries.Select(x => x.FullName).OrderBy(x => x));
 
             Assert.True(Packages.BinFileExtractToProject(bin, Path.Combine(temp, "out")));
+            // Extracting again into the same folder replaces its files.
+            Assert.True(Packages.BinFileExtractToProject(bin, Path.Combine(temp, "out")));
             var extracted = Path.Combine(temp, "out", "TestChip_V1.0.bin");
             // The package's own files come back unchanged, so the folder loads as the package does.
             foreach (var file in files)
@@ -112,14 +114,17 @@ namespace RalsaTia.Tests
 
                 var bucket = Directory.CreateDirectory(Path.Combine(root, "your-bucket-name")).FullName;
                 Assert.True(ChipDomainShellServices.Cloud.IsCloudEnable);
+                // Another host's chip on the cloud stays listed after this upload.
+                var server = Directory.CreateDirectory(Path.Combine(bucket, "ChipToolChainFileServer")).FullName;
+                File.WriteAllText(Path.Combine(server, "chipversions"), "[{\"Key\":\"0x77\",\"Value\":[\"V1.0\"]}]");
                 // A put that fails (a folder stands where the package goes) is no upload.
                 var blocked = Directory.CreateDirectory(Path.Combine(bucket, "ChipToolChainFileServer", "chippackages", "TestChip", "V5.0.bin")).FullName;
                 Assert.False(Versions.UploadChipPackageToCloud(bin, out _));
                 Directory.Delete(blocked);
                 Assert.True(Versions.UploadChipPackageToCloud(bin, out var header));
-                var server = Path.Combine(bucket, "ChipToolChainFileServer");
                 Assert.Equal(File.ReadAllBytes(bin), File.ReadAllBytes(Path.Combine(server, "chippackages", "TestChip", "V5.0.bin")));
                 Assert.Contains("V5.0", File.ReadAllText(Path.Combine(server, "chipversions")));
+                Assert.Contains("0x77", File.ReadAllText(Path.Combine(server, "chipversions")));
                 Assert.Contains("TestChip", File.ReadAllText(Path.Combine(server, "chiptypemap")));
 
                 // Another (empty) cloud empties the table; back on the first, the refresh reads it again.

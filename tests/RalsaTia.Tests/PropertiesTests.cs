@@ -138,7 +138,7 @@ namespace RalsaTia.Tests
             Assert.Equal(0, Accessor.GetCurrentChipPropertyValue<int>("gamma/Missing"));
             Assert.Equal(0, Accessor.GetCurrentChipPropertyValue<int>("noslash"));
             Assert.Equal(0m, Accessor.GetCurrentChipPropertyAnonymous("noslash"));
-            Set("gamma/Missing", 1);
+            Assert.False(Accessor.SetCurrentChipPropertyValue<int>(s => { s.Route = "gamma/Missing"; s.Value = 1; }));
             ChipDomainShellServices.UseGlobalSetting(s => s.RouteAccessorExceptionEnabled = true);
             try
             {

@@ -165,6 +165,12 @@ namespace RalsaTia.Tests
 
             Data.SetCurrentChipRegisters(Enumerable.Repeat(new HexRGBVItem(1, 2, 3, 4), 4));
             Assert.Equal(new object[] { 3, "0001", "0002", "0003" }, grid.Rows[3]);
+
+            // Once another chip is current, its writes stay out of this chip's grid.
+            Assert.True(ChipDomainShellServices.SwitchCurrentChip(0x3E, DomainFixture.Version));
+            Data.SetCurrentChipPropertyValue<ushort>(s => { s.Route = "gamma/Contrast"; s.Value = 0x44; });
+            Data.SetCurrentChipRegisters(Enumerable.Repeat(new HexRGBVItem(5, 6, 7, 8), 4));
+            Assert.Equal(new object[] { 1, "0001", "0002", "0003" }, grid.Rows[1]);
         }
 
         [Fact]

@@ -11,7 +11,7 @@ bri:Route,gamma/Brightness
 k:Const,2
 end
 def func
-local half = bri / k
-// the comparison's '=' stays in the expression
+// the comparisons' '=' stay in the expressions
+local half = IIF(k = 2, bri / k, 0)
 RESULT = IIF(k = 2, half + 10, 0)
 end
