@@ -275,7 +275,7 @@ namespace RalsaTia.Core
                 string.IsNullOrWhiteSpace(property) ||
                 CurrentChipModel == null ) { return null; }
 
-            var query1 = CoreMethods.FindFormulasByPropertyName(field, property, DataContainer.AllShardFormulas);
+            var query1 = CoreMethods.FindFormulasByPropertyName(field, property, DataContainer.AllSharedFormulas);
             var query2 = CoreMethods.FindFormulasByPropertyName(field, property, CurrentChipModel.PrivateFormulas);
 
             // Shared matches come before private ones, and the same name may appear in both.

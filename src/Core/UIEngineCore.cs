@@ -634,7 +634,7 @@ namespace RalsaTia.Core
                 new KeyValuePair<string, object>(nameof(UIGenerateRuleItem.AddDataChangedEventHandlerMethod),generateRuleItem.AddDataChangedEventHandlerMethod),
             };
             // On failure the message gets a header line in front of it.
-            var isValid = DiagnosticsMethods.CheckIEnumerableAnyNotNull(funcAM, out msg);
+            var isValid = DiagnosticsMethods.CheckIEnumerableAllNotNull(funcAM, out msg);
             if (!isValid)
             {
                 string strHeader = "数据网格方法组存在为未配置的项\r\n";

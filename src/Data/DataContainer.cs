@@ -30,7 +30,7 @@ namespace RalsaTia.Data
         static readonly ConcurrentDictionary<string, FormulaData> _SharedFormulas = new ConcurrentDictionary<string, FormulaData>();
         static readonly ConcurrentDictionary<string, FormulaOperatorData> _SharedFormulaOperators = new ConcurrentDictionary<string, FormulaOperatorData>();
         static readonly ConcurrentDictionary<ChipVersionKey, UIConfigData> _ChipUIConfigsMap = new ConcurrentDictionary<ChipVersionKey, UIConfigData>();
-        static readonly ConcurrentDictionary<string, UIGenerateRule> _ShardUIGenerateRules = new ConcurrentDictionary<string, UIGenerateRule>();
+        static readonly ConcurrentDictionary<string, UIGenerateRule> _SharedUIGenerateRules = new ConcurrentDictionary<string, UIGenerateRule>();
         static readonly ConcurrentDictionary<ChipVersionKey, Dictionary<string, List<UIEngineDataDrivenItem>>> _UIEngineDataDrivenItemsMap
             = new ConcurrentDictionary<ChipVersionKey, Dictionary<string, List<UIEngineDataDrivenItem>>>();
         static readonly ConcurrentDictionary<ChipVersionKey, GammaDataConfigs> _GammaDataConfigsMap = new ConcurrentDictionary<ChipVersionKey, GammaDataConfigs>();
@@ -48,7 +48,7 @@ namespace RalsaTia.Data
         /// <summary>
         /// 获取所有分享的公共数据
         /// </summary>
-        public static IEnumerable<FormulaData> AllShardFormulas { get { return _SharedFormulas.Values; } }
+        public static IEnumerable<FormulaData> AllSharedFormulas { get { return _SharedFormulas.Values; } }
         /// <summary>
         /// Both properties return the live Values of the concurrent map, which is a snapshot taken
         /// when the property is read, so a later registration does not show up in an enumeration
@@ -269,7 +269,7 @@ namespace RalsaTia.Data
         /// <param name="generateRule"></param>
         public static void AddUIGenerateRule(UIGenerateRule generateRule)
         {
-            _ShardUIGenerateRules.AddOrUpdate(generateRule.RuleName, generateRule, (s, r) => generateRule);
+            _SharedUIGenerateRules.AddOrUpdate(generateRule.RuleName, generateRule, (s, r) => generateRule);
         }
         /// <summary>
         /// 查询UI生成规则
@@ -279,9 +279,9 @@ namespace RalsaTia.Data
         public static UIGenerateRule GetUIGenerateRule(string ruleName)
         {
             // A rule no host registered gives null, which callers report.
-            if (!_ShardUIGenerateRules.ContainsKey(ruleName))
+            if (!_SharedUIGenerateRules.ContainsKey(ruleName))
                 return null;
-            return _ShardUIGenerateRules[ruleName];
+            return _SharedUIGenerateRules[ruleName];
         }
         /// <summary>
         /// 更新芯片UI配置数据

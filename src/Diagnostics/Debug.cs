@@ -33,7 +33,7 @@ namespace RalsaTia.Diagnostics
         /// <summary>
         /// True when every value is set; otherwise msg names each unset entry, one per line.
         /// </summary>
-        public static bool CheckIEnumerableAnyNotNull(IEnumerable<KeyValuePair<string, object>> items, out string msg)
+        public static bool CheckIEnumerableAllNotNull(IEnumerable<KeyValuePair<string, object>> items, out string msg)
         {
             var unset = items.Where(x => x.Value == null).Select(x => x.Key).ToArray();
             msg = string.Join("\r\n", unset);
