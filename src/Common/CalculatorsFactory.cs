@@ -37,8 +37,7 @@ namespace RalsaTia.Common
             decimal d = decimals[0];
             // Counts the bits needed for d: 255 gives 7+1=8, and 4096 gives 12+1=13. Zero or
             // negative input gives infinity or NaN, and the cast throws OverflowException.
-            double dVal = Math.Floor(Math.Log((double)d, 2)) + 1;
-            return (decimal)dVal;
+            return (decimal)(Math.Floor(Math.Log((double)d, 2)) + 1);
         }
     }
 }

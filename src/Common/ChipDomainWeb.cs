@@ -67,7 +67,7 @@ namespace RalsaTia.Common {
             public static bool PutRequest(byte[] buffer, string url) {
                 try {
                     using (var ms = new MemoryStream(buffer)) {
-                        PutObjectResult result = Client.PutObject(GetStoredInfo("BucName"), url.Replace('\\', '/'), ms);
+                        Client.PutObject(GetStoredInfo("BucName"), url.Replace('\\', '/'), ms);
                     }
                     return true;
                 } catch {

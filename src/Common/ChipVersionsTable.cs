@@ -53,8 +53,8 @@ namespace RalsaTia.Common
         {
             get
             {
-                GetChipVersions(chipId, out var dic);
-                return dic;
+                GetChipVersions(chipId, out var versions);
+                return versions;
             }
         }
 
@@ -119,8 +119,7 @@ namespace RalsaTia.Common
         {
             if (_ChipVersionsMap.ContainsKey(chipId))
             {
-                var exist = _ChipVersionsMap[chipId].Exists(x => x.Version == chipVersion);
-                if (!exist)
+                if (!_ChipVersionsMap[chipId].Exists(x => x.Version == chipVersion))
                 {
                     // The new index equals the current count, so after removals indexes may
                     // repeat.
@@ -152,8 +151,7 @@ namespace RalsaTia.Common
                 chipVersionsArray.Add(new ChipVersionJsonItem(chipId, chipVersions));
             }
 
-            var json = JsonConvert.SerializeObject(chipVersionsArray);
-            return json;
+            return JsonConvert.SerializeObject(chipVersionsArray);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace RalsaTia.Common {
             // map directly and throw if a key is missing.
             RegisterSimpleCommandClass("ServicesInit");
             RegisterSimpleCommandClass("SharedCommands");
-            RegisterUIBindCommandClass(-1, "Shared");
+            RegisterUIBindCommandClass(_SharedUICommandsKey.ChipId, _SharedUICommandsKey.ChipVersion);
         }
         public bool RegisterSimpleCommandClass(string clsName) {
             if (_SimpleCommandsMap.ContainsKey(clsName)) return false;
@@ -59,8 +59,7 @@ namespace RalsaTia.Common {
             return _SimpleCommandsMap["SharedCommands"];
         }
         public void AddServiceInitCommand(Action action) {
-            CommandCoreBase cmd = new CommandCoreBase(action);
-            _SimpleCommandsMap["ServicesInit"].Add(cmd);
+            _SimpleCommandsMap["ServicesInit"].Add(new CommandCoreBase(action));
         }
         public void ExecuteAllServiceInitCommand() {
             foreach (ICommand item in _SimpleCommandsMap["ServicesInit"]) {
@@ -110,11 +109,11 @@ namespace RalsaTia.Common {
             if (_UICommandsMap.ContainsKey(key) == false) {
                 return res;
             }
-            foreach (KeyValuePair<string, UICommand> cmds in _UICommandsMap[key]) {
-                if (res.ContainsKey(cmds.Key)) {
-                    res[cmds.Key] = cmds.Value;
+            foreach (KeyValuePair<string, UICommand> entry in _UICommandsMap[key]) {
+                if (res.ContainsKey(entry.Key)) {
+                    res[entry.Key] = entry.Value;
                 } else {
-                    res.Add(cmds.Key, cmds.Value);
+                    res.Add(entry.Key, entry.Value);
                 }
             }
             return res;
@@ -141,7 +140,7 @@ namespace RalsaTia.Common {
             if (_UICommandsMap.ContainsKey(key) == false) {
                 _UICommandsMap.Add(key, new Dictionary<string, UICommand>());
             }
-            Dictionary<string, UICommand> cmdsMap = _UICommandsMap[new ChipVersionKey(chipId, chipVersion)];
+            Dictionary<string, UICommand> cmdsMap = _UICommandsMap[key];
             foreach (var command in commands) {
                 // Dictionary.Add throws on a duplicate name; use UpdateUIBindCommands to
                 // overwrite.

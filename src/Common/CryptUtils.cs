@@ -16,14 +16,14 @@ namespace RalsaTia.Common {
             /// Encrypt bytes by des
             /// </summary>
             public static byte[] Encrypt(byte[] content, string key, string iv) {
-                using (var OffAlgo = new DESCryptoServiceProvider() { Key = Encoding.UTF8.GetBytes(key), IV = Encoding.UTF8.GetBytes(iv) }) {
-                    using (var transform = OffAlgo.CreateEncryptor()) {
-                        using (var MemoryFile = new MemoryStream()) {
-                            using (var cryptoStream = new CryptoStream(MemoryFile, transform, CryptoStreamMode.Write)) {
+                using (var des = new DESCryptoServiceProvider() { Key = Encoding.UTF8.GetBytes(key), IV = Encoding.UTF8.GetBytes(iv) }) {
+                    using (var transform = des.CreateEncryptor()) {
+                        using (var memoryStream = new MemoryStream()) {
+                            using (var cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Write)) {
                                 cryptoStream.Write(content, 0, content.Length);
                                 cryptoStream.FlushFinalBlock();
                             }
-                            return MemoryFile.ToArray();
+                            return memoryStream.ToArray();
                         }
                     }
                 }
@@ -37,20 +37,18 @@ namespace RalsaTia.Common {
             /// <param name="iv"></param>
             /// <returns></returns>
             public static byte[] Decrypt(byte[] content, string key, string iv) {
-                byte[] ret = null;
                 try {
-                    using (var OffAlgo = new DESCryptoServiceProvider() { Key = Encoding.UTF8.GetBytes(key), IV = Encoding.UTF8.GetBytes(iv) }) {
-                        using (var transform = OffAlgo.CreateDecryptor()) {
-                            using (var MemoryFile = new MemoryStream()) {
-                                using (var cryptoStream = new CryptoStream(MemoryFile, transform, CryptoStreamMode.Write)) {
+                    using (var des = new DESCryptoServiceProvider() { Key = Encoding.UTF8.GetBytes(key), IV = Encoding.UTF8.GetBytes(iv) }) {
+                        using (var transform = des.CreateDecryptor()) {
+                            using (var memoryStream = new MemoryStream()) {
+                                using (var cryptoStream = new CryptoStream(memoryStream, transform, CryptoStreamMode.Write)) {
                                     cryptoStream.Write(content, 0, content.Length);
                                     cryptoStream.FlushFinalBlock();
                                 }
-                                ret = MemoryFile.ToArray();
+                                return memoryStream.ToArray();
                             }
                         }
                     }
-                    return ret;
                 } catch (Exception e) {
                     throw e;
                 }

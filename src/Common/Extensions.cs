@@ -11,29 +11,29 @@ namespace RalsaTia.Common {
         /// "All" also covers itself. Any unlisted source type covers nothing.
         /// </summary>
         public static bool IsSourceRegTypeIncludeTargetRegType(this string srcRegType, string matchRegType) {
-            List<string> temp = new List<string>();
+            List<string> coveredTypes = new List<string>();
             if (srcRegType.Equals("R") || srcRegType.Equals("G") || srcRegType.Equals("B") || srcRegType.Equals("VR")) {
-                temp.Add(srcRegType);
+                coveredTypes.Add(srcRegType);
             } else if (srcRegType.Equals("RGB")) {
-                temp.Add("R");
-                temp.Add("G");
-                temp.Add("B");
-                temp.Add("RGB");
+                coveredTypes.Add("R");
+                coveredTypes.Add("G");
+                coveredTypes.Add("B");
+                coveredTypes.Add("RGB");
             } else if (srcRegType.Equals("All")) {
-                temp.Add("R");
-                temp.Add("G");
-                temp.Add("B");
-                temp.Add("RGB");
-                temp.Add("All");
+                coveredTypes.Add("R");
+                coveredTypes.Add("G");
+                coveredTypes.Add("B");
+                coveredTypes.Add("RGB");
+                coveredTypes.Add("All");
             }
-            return temp.Contains(matchRegType);
+            return coveredTypes.Contains(matchRegType);
         }
         internal static bool IsExistIntersection(this CustomRange range1, CustomRange range2) {
             // True when range2 starts inside range1, e.g. [0,10] and [5,20].
-            var t1 = range1.Max >= range2.Min && range1.Min <= range2.Min;
+            var range2StartsInRange1 = range1.Max >= range2.Min && range1.Min <= range2.Min;
             // True when range1 starts inside range2, e.g. [5,20] and [0,10].
-            var t2 = range1.Min >= range2.Min && range1.Min <= range2.Max;
-            return t1 || t2;
+            var range1StartsInRange2 = range1.Min >= range2.Min && range1.Min <= range2.Max;
+            return range2StartsInRange1 || range1StartsInRange2;
         }
         internal static bool GetIntersectionBetweenRanges(this RegisterRangeItem range, byte min, byte max, out CustomRange resRange) {
             return range.BitRange.GetIntersection(min, max, out resRange);

@@ -24,7 +24,7 @@ namespace RalsaTia.Common
     /// </summary>
     public abstract class LanguagePackage<T> : LanguagePackageBase where T : class
     {
-        protected T _Source = default(T);
+        protected T _Source;
 
         public LanguagePackage(T source, string notFoundString) : base(notFoundString)
         {

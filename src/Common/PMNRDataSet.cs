@@ -113,8 +113,7 @@ namespace RalsaTia.Common
             var matchedTables = _tables.Where(x => x.DclkMin < shiftClock && x.DclkMax > shiftClock);
             // The enhance flag is only checked when the set was built with EnhanceModeEnabled;
             // otherwise it is ignored and the first range match is returned.
-            var result = EnhanceModeEnabled ? matchedTables.FirstOrDefault(x => x.EnhanceMode == enhanceMode) : matchedTables.FirstOrDefault();
-            return result;
+            return EnhanceModeEnabled ? matchedTables.FirstOrDefault(x => x.EnhanceMode == enhanceMode) : matchedTables.FirstOrDefault();
         }
 
         public PMNRDataTable FindTable(float shiftClock, string tag, bool enhanceMode = false)
@@ -122,8 +121,7 @@ namespace RalsaTia.Common
             // Tables made without a tag get a random GUID tag, so only tables given an explicit
             // tag can be found here.
             var matchedTables = _tables.Where(x => x.DclkMin < shiftClock && x.DclkMax > shiftClock && x.Tag == tag);
-            var result = EnhanceModeEnabled ? matchedTables.FirstOrDefault(x => x.EnhanceMode == enhanceMode) : matchedTables.FirstOrDefault();
-            return result;
+            return EnhanceModeEnabled ? matchedTables.FirstOrDefault(x => x.EnhanceMode == enhanceMode) : matchedTables.FirstOrDefault();
         }
         public PMNRDataTable AddTable(float dclkMin, float dclkMax, bool enhanceMode = false, string tableTag = "")
         {

@@ -5,11 +5,11 @@ namespace RalsaTia.Common
     /// <inheritdoc cref="IProtocolCommand"/>
     internal class ProtocolCommand : IProtocolCommand
     {
-        private readonly RequestDelegate @delegate;
+        private readonly RequestDelegate _delegate;
         public ProtocolCommand(string name, RequestDelegate reqDelegate)
         {
             Name = name;
-            @delegate = reqDelegate;
+            _delegate = reqDelegate;
         }
         public string Name { get; set; }
         /// <summary>
@@ -17,19 +17,19 @@ namespace RalsaTia.Common
         /// </summary>
         public IResultData Execute(object source, params object[] objects)
         {
-            if(ReferenceEquals(@delegate,null))
+            if (_delegate == null)
             {
                 MessageCenter.PushMessageByType($"命令中的委托为空，命令名：{Name}", EMessageClass.Error);
                 return new ResultData(false, $"命令中的委托为空，命令名：{Name}", null);
             }
-            return @delegate?.Invoke(source, objects);
+            return _delegate?.Invoke(source, objects);
         }
         /// <summary>
         /// Runs the delegate with a null source and drops its result; a null delegate does nothing.
         /// </summary>
         public void Execute(params object[] objects)
         {
-            @delegate?.Invoke(null, objects);
+            _delegate?.Invoke(null, objects);
         }
     }
     /// <summary>

@@ -26,19 +26,18 @@ namespace RalsaTia.Common
             var invokeResult = _delegate?.Invoke(args);
             try
             {
-                var convertedResult = (T)ValueConvert.ConvertToSpecifiedTypeValue<T>(invokeResult);
-                return convertedResult;
+                return (T)ValueConvert.ConvertToSpecifiedTypeValue<T>(invokeResult);
             }
             catch (InvalidCastException e)
             {
-                var temp = new StringBuilder();           
+                var argsText = new StringBuilder();           
                 for (int i = 0; i < args.Length; i++)
                 {
                     // Arguments are appended without separators, so the logged list runs together.
-                    temp.Append($"args{i}：{args[i]?.ToString() ?? "null"}");
+                    argsText.Append($"args{i}：{args[i]?.ToString() ?? "null"}");
                 }
                 MessageCenter.PushMessageByType(
-                    $"调用域方法并对结果进行转换时发生了异常，异常域方法名：{Name}，\r\n异常信息：{e.Message}\r\n目标类型：{typeof(T)}\r\n返回值类型：{invokeResult?.GetType()}\r\n异常返回值：{invokeResult}\r\n异常参数列表：{temp}",
+                    $"调用域方法并对结果进行转换时发生了异常，异常域方法名：{Name}，\r\n异常信息：{e.Message}\r\n目标类型：{typeof(T)}\r\n返回值类型：{invokeResult?.GetType()}\r\n异常返回值：{invokeResult}\r\n异常参数列表：{argsText}",
                     EMessageClass.Error);
                 return default(T);
 

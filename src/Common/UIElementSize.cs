@@ -37,11 +37,11 @@ namespace RalsaTia.Common
         /// <summary>
         /// 构造UI引擎数据驱动项
         /// </summary>
-        public UIEngineDataDrivenItem(object uIElement, Action<object, object> setter, Func<object, object> getter)
+        public UIEngineDataDrivenItem(object uiElement, Action<object, object> setter, Func<object, object> getter)
         {
             // Binds one element to its value accessors, so the engine can push and pull data
             // without knowing the element type.
-            UIElement = uIElement;
+            UIElement = uiElement;
             Setter = setter;
             Getter = getter;
         }

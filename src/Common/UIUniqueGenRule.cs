@@ -69,8 +69,6 @@ namespace RalsaTia.Common {
                 return this;
             }
             PropertiesAccessors.Add(propName, new PropertyAccessor((src, val) => {
-                // v stays default unless the value is already a TData.
-                TData v = default;
                 if (src is T == false) {
                     MessageCenter.PushMessageByType("自定义属性的源类型或目标类型不匹配，属性名：" + propName, EMessageClass.Error);
                 } else {
@@ -79,8 +77,7 @@ namespace RalsaTia.Common {
                     if (cfgConvertor != null) {
                         setter?.Invoke(src as T, cfgConvertor(val.ToString()));
                     } else if (val is TData) {
-                        v = (TData)val;
-                        setter?.Invoke(src as T, v);
+                        setter?.Invoke(src as T, (TData)val);
                     } else {
                         MessageCenter.PushMessageByType("自定义属性的源数据类型或目标数据类型不匹配，属性名：" + propName, EMessageClass.Error);
                     }
@@ -90,8 +87,7 @@ namespace RalsaTia.Common {
                     MessageCenter.PushMessageByType("自定义属性的源类型或目标数据类型不匹配，属性名：" + propName, EMessageClass.Error); return null;
                 } else {
                     // The getter is called without a null check, unlike the setter.
-                    object val = getter(src as T);
-                    return val;
+                    return getter(src as T);
                 }
             }));
             return this;
@@ -119,17 +115,17 @@ namespace RalsaTia.Common {
     /// </summary>
     public sealed class UIUniqueGenRulePanelItem<TPanel, TElement> : UIUniqueGenRuleItem<TPanel>, IUIUniqueGenRulePaneltem where TPanel : class where TElement : class {
         public UIUniqueGenRulePanelItem(Action<TPanel, TElement> addElemAction, Action<TPanel, TElement> remElemAction, Action<TPanel> clearControlsAction) {
-            PanelAddAction = new BetweenObjectsAction((panel, elem) => {
+            PanelAddAction = (panel, elem) => {
                 // Mismatched panel or element types are silently ignored rather than reported.
                 if (panel is TPanel && elem is TElement) {
                     addElemAction?.Invoke(panel as TPanel, elem as TElement);
                 }
-            });
-            PanelRemoveAction = new BetweenObjectsAction((panel, elem) => {
+            };
+            PanelRemoveAction = (panel, elem) => {
                 if (panel is TPanel && elem is TElement) {
                     remElemAction?.Invoke(panel as TPanel, elem as TElement);
                 }
-            });
+            };
             PanelClearAction = panel => {
                 if (panel is TPanel) {
                     clearControlsAction?.Invoke(panel as TPanel);

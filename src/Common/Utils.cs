@@ -105,21 +105,21 @@ namespace RalsaTia.Common
 
             // Items are not trimmed, so "Left, Top" hands " Top" to Enum.Parse, which accepts the
             // surrounding whitespace.
-            var spites = buffer.Split(',');
+            var parts = buffer.Split(',');
 
             // Input of only commas, such as ",,", counts as empty and yields Default.
-            if (!spites.Any(x => !string.IsNullOrWhiteSpace(x)))
+            if (!parts.Any(x => !string.IsNullOrWhiteSpace(x)))
                 return EAnchors.Default;
 
             // An empty item such as the second in "Left," makes Enum.Parse throw.
-            var anchors = (EAnchors)Enum.Parse(typeof(EAnchors), spites[0]);
+            var anchors = (EAnchors)Enum.Parse(typeof(EAnchors), parts[0]);
 
-            if (spites.Length == 1)
+            if (parts.Length == 1)
                 return anchors;
 
             // Names are combined with bitwise or, so "Left,Top" gives Left | Top.
-            for (int i = 1; i < spites.Length; i++)
-                anchors |= (EAnchors)Enum.Parse(typeof(EAnchors), spites[i]);
+            for (int i = 1; i < parts.Length; i++)
+                anchors |= (EAnchors)Enum.Parse(typeof(EAnchors), parts[i]);
 
             return anchors;
         }
