@@ -22,14 +22,12 @@ namespace RalsaTia.Core
             {
                 throw Exceptions.NotFound("活动的芯片模型或模型的芯片头不存在");
             }
-            var items = new List<RegisterRangeItem>();
             var chipModelNameId = DomainCurrent.CurrentChipModel.Header.Id;
             var chipModelVersion = DomainCurrent.CurrentChipModel.Header.Version;
-            var confgs = DataContainer.GetChipRegisterConfig(chipModelNameId, chipModelVersion);
-            var mainItems = confgs.RegAttachItems.Select(x => x.RangeItem).
+            var registersConfig = DataContainer.GetChipRegisterConfig(chipModelNameId, chipModelVersion);
+            var mainItems = registersConfig.RegAttachItems.Select(x => x.RangeItem).
                 Where(x => x.RegisterType.Equals(reg) && x.BitRange.IsExistIntersection(new CustomRange(beginIndex, endIndex)));
-            items.AddRange(mainItems);
-            return items.ToArray();
+            return mainItems.ToArray();
         }
 
         /// <summary>
@@ -38,10 +36,7 @@ namespace RalsaTia.Core
         /// </summary>
         public static bool IsRegisterRangeVaild(byte begin, byte end)
         {
-            {
-                return begin >= 0 && end >= 0
-                    && !(Math.Abs(end - begin) > 15);
-            }
+            return Math.Abs(end - begin) <= 15;
         }
 
         /// <summary>
@@ -59,8 +54,7 @@ namespace RalsaTia.Core
             {
                 throw Exceptions.KeyNotFound("未能在属性域中找到满足名称的属性值，属性域名[" + routes[0] + "]", routes[1]);
             }
-            var obj = currentChipModel.PropertyMapField[routes[0]].Get<DValue>(routes[1]);
-            return obj;
+            return currentChipModel.PropertyMapField[routes[0]].Get<DValue>(routes[1]);
         }
 
         /// <summary>

@@ -31,23 +31,23 @@ namespace RalsaTia.Core
 
         public static bool IsVaildChipPackageIncludeFiles(string[] files)
         {
-            var vaildFiles = new string[] { ".op", ".dsl" };
+            var validExtensions = new string[] { ".op", ".dsl" };
             // Compares by file name only (Path.GetFileName), so every required
             // include file must be present somewhere in the list; duplicates of one name inflate
             // the count.
-            var t1 = files.Select(x => System.IO.Path.GetFileName(x)).Count(x => Define.ChipPackageIncludeFiles.Contains(x)) == Define.ChipPackageIncludeFiles.Length;
+            var allIncludeFilesPresent = files.Select(x => System.IO.Path.GetFileName(x)).Count(x => Define.ChipPackageIncludeFiles.Contains(x)) == Define.ChipPackageIncludeFiles.Length;
             // Intersect uses full paths, so entries with a directory prefix never match and pass
             // this check vacuously.
-            var t2 = files.Intersect(Define.ChipPackageIncludeFiles).All(x => vaildFiles.Any(k => x.EndsWith(k)));
-            return t1 && t2;
+            var includeFilesHaveValidExtension = files.Intersect(Define.ChipPackageIncludeFiles).All(x => validExtensions.Any(k => x.EndsWith(k)));
+            return allIncludeFilesPresent && includeFilesHaveValidExtension;
         }
 
         public static bool IsVaildRoute(this string route)
         {
             // A route is exactly "field/property"; "a/b/c" or a name without a slash is rejected
             // and reported.
-            var t = route.Split('/');
-            if (t.Length != 2)
+            var parts = route.Split('/');
+            if (parts.Length != 2)
             {
                 MessageCenter.PushMessageByType("无效的路由，路由名：" + route, EMessageClass.Error);
                 return false;
@@ -63,25 +63,25 @@ namespace RalsaTia.Core
         {
             if (param.ParamType == EParamTypes.Route)
             {
-                var r = param.GetString().Split('/');
-                if (r.Length == 2 && r[0].Equals(fieldName) && r[1].Equals(propertyName))
+                var parts = param.GetString().Split('/');
+                if (parts.Length == 2 && parts[0].Equals(fieldName) && parts[1].Equals(propertyName))
                     return true;
             }
             else if (param.ParamType == EParamTypes.Operator)
             {
                 var op = DomainCurrent.FindCurrentOperator(param.GetString());
 
-                var pramsRoute = op.Params
+                var nonConstParams = op.Params
                     .Where(x => x.Value is Param && ((Param)x.Value).ParamType != EParamTypes.Const)
                     .Select(x => (Param)x.Value);
 
-                foreach (var p in pramsRoute)
+                foreach (var p in nonConstParams)
                 {
                     if (p.ParamType != EParamTypes.Route)
                         continue;
 
-                    var r = p.GetString().Split('/');
-                    if (r.Length == 2 && r[0].Equals(fieldName) && r[1].Equals(propertyName))
+                    var parts = p.GetString().Split('/');
+                    if (parts.Length == 2 && parts[0].Equals(fieldName) && parts[1].Equals(propertyName))
                         return true;
                 }
             }

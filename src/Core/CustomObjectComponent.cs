@@ -112,20 +112,19 @@ namespace RalsaTia.Core
                 // must exist before this runs.
                 foreach (var item in matchAccessorItems.Where(x => DomainCurrent.CurrentChipModel.IsPropertyRouteVaild(x.Key)))
                 {
-                    bool hasConverter;
-                    object rVal;
+                    bool isBoolean;
+                    object val;
                     
-                    if (!RalsaTiaCore.GetPropertyValueByRoute(DomainCurrent.CurrentChipModel, item.Key, out hasConverter, out rVal))
+                    if (!RalsaTiaCore.GetPropertyValueByRoute(DomainCurrent.CurrentChipModel, item.Key, out isBoolean, out val))
                     {
                         continue;
                     }
-                    object val = rVal;
                     
-                    // Converted routes are exposed as booleans: exactly 1 becomes true, anything
+                    // Boolean routes are exposed as booleans: exactly 1 becomes true, anything
                     // else false.
-                    if(hasConverter)
+                    if(isBoolean)
                     {
-                        val = Convert.ToDecimal(rVal) == 1;
+                        val = Convert.ToDecimal(val) == 1;
                     }
 
                     item.Value.Setter?.Invoke(src, val);
@@ -161,11 +160,11 @@ namespace RalsaTia.Core
         }
 
 
-        private bool GetMatchRoutes(object srcRecvcardObj, IEnumerable<string> matchRoutes, out IEnumerable<KeyValuePair<string, PropertyAccessor>> matchAccessorItems)
+        private bool GetMatchRoutes(object src, IEnumerable<string> matchRoutes, out IEnumerable<KeyValuePair<string, PropertyAccessor>> matchAccessorItems)
         {
             matchAccessorItems = Enumerable.Empty<KeyValuePair<string, PropertyAccessor>>();
 
-            Type objType = srcRecvcardObj.GetType();
+            Type objType = src.GetType();
             if (objType != this.ObjectType)
             {
                 MessageCenter.PushMessageByType("错误的需要同步的对象类型 Type:" + objType.FullName, EMessageClass.Exclamation);
@@ -195,9 +194,8 @@ namespace RalsaTia.Core
 
         private void MessageCenterMessageReceived(CommonMessage msg)
         {
-            // Only chip-property-changed messages are handled. The type is taken from a template
-            // message, so this check follows any change to that type.
-            if(msg.Type == CommonMessage.ChipPropertyChanged("").Type)
+            // Only chip-property-changed messages are handled.
+            if(msg.Type == EMessageClass.ChipPropertyChanged)
             {
                 // The message carries comma-separated routes. Only routes this component maps are
                 // raised, and nothing is raised when none match.

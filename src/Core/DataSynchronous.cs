@@ -60,12 +60,7 @@ namespace RalsaTia.Core
  
                 }
             }
-            if (DomainCurrent.CurrentChipRegistersConfig == null)
-            {
-                return true; //加载设计器的时候没有寄存器参数
-            }
-
-            return true;
+            return true; //加载设计器的时候没有寄存器参数
         }
 
 

@@ -5,6 +5,7 @@ using System.Text;
 using RalsaTia.Data;
 using RalsaTia.Common;
 using RalsaTia.Shell;
+using RalsaTia.Diagnostics;
 namespace RalsaTia.Core
 {
     internal class DomainCurrent
@@ -119,33 +120,32 @@ namespace RalsaTia.Core
             if ( !CurrentRegisterDataGridEnabled ) { return false; }
 
             //没找到此寄存器信息
-            int indexRName = Define.RegsNameList.IndexOf(regName);
-            if ( indexRName == -1 ) return false;
+            int regColumnIndex = Define.RegsNameList.IndexOf(regName);
+            if ( regColumnIndex == -1 ) return false;
 
             //非法指标
-            int beginIndex1 = regIndex;
-            if ( beginIndex1 < 0 ) { return false; }
+            if ( regIndex < 0 ) { return false; }
 
-            var uiGrule = DataContainer.GetUIGenerateRule(CurrentChipUIRuleName);
+            var uiGenerateRule = DataContainer.GetUIGenerateRule(CurrentChipUIRuleName);
 
-            var rule = uiGrule == null ? null : uiGrule.DefaultDataGridRule;
+            var rule = uiGenerateRule == null ? null : uiGenerateRule.DefaultDataGridRule;
             if ( rule == null ) { return false; }
 
             // Only the first four register names in Define.RegsNameList have grid columns; other
             // names still return true without touching the grid.
-            if ( indexRName <= 3 )
+            if ( regColumnIndex <= 3 )
             {
                 // Grid cells hold hex text, so the cell is parsed as base 16, the bit field is
                 // merged, and the result is written back as four hex digits, for example 0x12 with
                 // bits 0-3 set to 5 gives "0015".
                 ushort oldVal = Convert.ToUInt16(
-                    rule.DataGridGetCellValueMethod(currentRegisterDataGrid, indexRName, regIndex).ToString(), 16);
+                    rule.DataGridGetCellValueMethod(currentRegisterDataGrid, regColumnIndex, regIndex).ToString(), 16);
                 // endIndex comes before beginIndex here, which is the reverse of this method's
                 // parameter order.
                 NumberUtils.SetBitsValue<ushort>(ref oldVal, endIndex, beginIndex, value);
                 rule.DataGridSetCellValueMethod?.Invoke(
                     currentRegisterDataGrid,
-                    indexRName,
+                    regColumnIndex,
                     regIndex,
                     String.Format("{0:X4}", oldVal)
                     );
@@ -257,7 +257,7 @@ namespace RalsaTia.Core
             }
             // The model is updated even when there is no enabled grid or it has no rows, but a
             // missing UI rule returns false before anything changes.
-            var noException = CurrentChipModel.SetAllRegisters(items);
+            var allRegistersSet = CurrentChipModel.SetAllRegisters(items);
 
             #region 更新参数到ChipModel
 
@@ -266,7 +266,7 @@ namespace RalsaTia.Core
             RefershChipData();
             IsRegInitToProperties = false;
             #endregion
-            return noException;
+            return allRegistersSet;
         }
 
         internal static IEnumerable<FormulaData> FindFormulasByPropertyName(string field, string property)
@@ -275,11 +275,11 @@ namespace RalsaTia.Core
                 string.IsNullOrWhiteSpace(property) ||
                 CurrentChipModel == null ) { return null; }
 
-            var query1 = CoreMethods.FindFormulasByPropertyName(field, property, DataContainer.AllSharedFormulas);
-            var query2 = CoreMethods.FindFormulasByPropertyName(field, property, CurrentChipModel.PrivateFormulas);
+            var sharedMatches = CoreMethods.FindFormulasByPropertyName(field, property, DataContainer.AllSharedFormulas);
+            var privateMatches = CoreMethods.FindFormulasByPropertyName(field, property, CurrentChipModel.PrivateFormulas);
 
             // Shared matches come before private ones, and the same name may appear in both.
-            return query1.Concat(query2);
+            return sharedMatches.Concat(privateMatches);
         }
 
         #endregion
@@ -428,16 +428,16 @@ namespace RalsaTia.Core
     #region DSL
     internal class DSLInterpreter : SingletonInternal<DSLInterpreter>
     {
-        public RalsaTia.Data.ChipModel CurrentCalcChipModel
+        public ChipModel CurrentCalcChipModel
         {
             get;
             private set;
         }
 
-        public bool RunFormula(RalsaTia.Data.ChipModel chipModel, RalsaTia.Data.FormulaData formulaData, out object val)
+        public bool RunFormula(ChipModel chipModel, RalsaTia.Data.FormulaData formulaData, out object val)
         {
             val = 0;
-            if ( formulaData == null ) { throw Diagnostics.Exceptions.ArgumentNull("FormulaData formulaData", "公式数据为空"); }
+            if ( formulaData == null ) { throw Exceptions.ArgumentNull("FormulaData formulaData", "公式数据为空"); }
 
             // The model is kept on the singleton so CalcOperator can reach it; concurrent
             // RunFormula calls share these maps and this model.
@@ -451,35 +451,32 @@ namespace RalsaTia.Core
 
             foreach ( var pair in formulaData.Params )
             {
-                var val1 = pair.Value;
-                if ( !(pair.Value is Common.Param) ) continue;
+                if ( !(pair.Value is Param param) ) continue;
 
-                var param = (Common.Param)val1;
                 switch ( param.ParamType )
                 {
-                    case Common.EParamTypes.Const:
+                    case EParamTypes.Const:
                         constValuesMap.Add(pair.Key, param.GetConstValue());
                         break;
 
-                    case Common.EParamTypes.Route:
-                        bool exists;
+                    case EParamTypes.Route:
                         object propValue;
                         var suc = RalsaTiaCore.GetPropertyValueByRoute(
                             CurrentCalcChipModel,
                            param.GetString(),
-                            out exists,
+                            out _,
                             out propValue);
                         // A failed route lookup contributes 0 instead of failing the formula;
                         // propValue is only read when the lookup succeeded.
-                        constValuesMap.Add(pair.Key, Common.ValueConvert.BufferToDecimal(suc ? propValue.ToString() : "0"));
+                        constValuesMap.Add(pair.Key, ValueConvert.BufferToDecimal(suc ? propValue.ToString() : "0"));
                         break;
 
-                    case Common.EParamTypes.Operator:
+                    case EParamTypes.Operator:
                         var opData = DomainCurrent.FindCurrentOperator(param.GetString());
                         operatorDataMap.Add(pair.Key, opData);
                         break;
 
-                    case Common.EParamTypes.Register:
+                    case EParamTypes.Register:
                         int regIndex; byte beginIndex, endIndex;
 
                         // Register parameters use the form "[name-index-begin-end]"; with fewer
@@ -493,7 +490,7 @@ namespace RalsaTia.Core
 
                         var rVal = RalsaTiaCore.GetRegisterValue(CurrentCalcChipModel, regIndex, rName, beginIndex, endIndex);
                         MessageCenter.PushMessageByType(string.Format("计算公式时寄存器值获取：RName:{0} RIndex:{1} BeginIndex:{2} EndIndex:{3} Value:{4}", rName, regIndex, beginIndex, endIndex, rVal), EMessageClass.Information);
-                        constValuesMap.Add(pair.Key, Common.ValueConvert.BufferToDecimal(rVal.ToString()));
+                        constValuesMap.Add(pair.Key, ValueConvert.BufferToDecimal(rVal.ToString()));
                         break;
                 }
             }
@@ -505,20 +502,19 @@ namespace RalsaTia.Core
                     // Skips five characters of the left side as the declaration keyword, then
                     // keeps the rest as the variable name; a left side of five characters or fewer
                     // gives an empty name.
-                    var varName = new string(item.Left.Skip(5).ToArray()).Trim(new[] { ' ', '\t' }); ;
+                    var varName = new string(item.Left.Skip(5).ToArray()).Trim(new[] { ' ', '\t' });
                     var varExpression = item.Right.Trim(new[] { ' ', '\t' });
                     // Local variables are evaluated in block order, and ReplaceVal substitutes
                     // only variables already in the map, so a line can use earlier variables but
                     // not later ones.
-                    var varValue = Common.FormulaUtils.CalcExpression(ReplaceVal(varExpression));
+                    var varValue = FormulaUtils.CalcExpression(ReplaceVal(varExpression));
                     // Adding a name twice throws, so each local variable may be declared only once
                     // per formula.
                     localVarablesMap.Add(varName, varValue);
                 }
-                else continue;
             }
 
-            decimal destVal = Common.FormulaUtils.CalcExpression(ReplaceVal(formulaData.FunctionBlock.ResultExpression));
+            decimal destVal = FormulaUtils.CalcExpression(ReplaceVal(formulaData.FunctionBlock.ResultExpression));
 
             // Formulas whose sign starts with "FIX" get a post-step from the calculator named by
             // the last "_" segment, for example "FIX_A_B" uses "B"; an unknown name leaves the
@@ -526,19 +522,18 @@ namespace RalsaTia.Core
             if ( formulaData.UniqueSign.StartsWith("FIX") )
             {
                 var calName = formulaData.UniqueSign.Split(new[] { '_' }).Last();
-                var calculator = Common.SingletonInternal<Common.CalculatorsFactory>.Instance.GetCalculator(calName);
+                var calculator = SingletonInternal<CalculatorsFactory>.Instance.GetCalculator(calName);
                 if ( calculator != null ) destVal = calculator.Calc(destVal);
             }
 
             // Clamping happens after the FIX calculator, so the range applies to the final value.
             if ( formulaData.IsUseRange )
             {
-                destVal = Common.NumberUtils.GetNumInRange(destVal,
+                destVal = NumberUtils.GetNumInRange(destVal,
                     formulaData.Range.Min, formulaData.Range.Max);
             }
 
-            object resultObjVal = (decimal)0;
-            String resultKey = formulaData.ResultValueAttachKey.ToRoute();
+            object resultObjVal;
             // The Convert calls round the decimal to the nearest integer, with ties going to the
             // even value, so 2.5 becomes 2 and 3.5 becomes 4. A value outside the target type
             // throws OverflowException.
@@ -585,7 +580,7 @@ namespace RalsaTia.Core
 
 
         private readonly Dictionary<string, decimal> constValuesMap = new Dictionary<string, decimal>();
-        private readonly Dictionary<string, Data.FormulaOperatorData> operatorDataMap = new Dictionary<string, Data.FormulaOperatorData>();
+        private readonly Dictionary<string, FormulaOperatorData> operatorDataMap = new Dictionary<string, FormulaOperatorData>();
         private readonly Dictionary<string, decimal> localVarablesMap = new Dictionary<string, decimal>();
 
 
@@ -620,35 +615,32 @@ namespace RalsaTia.Core
             return result;
         }
 
-        private decimal CalcOperator(Data.FormulaOperatorData operatorData)
+        private decimal CalcOperator(FormulaOperatorData operatorData)
         {
             Dictionary<string, decimal> dataMap = new Dictionary<string, decimal>();
             foreach ( var pair in operatorData.Params )
             {
-                var val = pair.Value;
-                if ( !(pair.Value is Common.Param) ) continue;
+                if ( !(pair.Value is Param param) ) continue;
 
-                var param = (Common.Param)val;
                 switch ( param.ParamType )
                 {
-                    case Common.EParamTypes.Const:
+                    case EParamTypes.Const:
                         dataMap.Add(pair.Key, param.GetConstValue());
                         break;
 
-                    case Common.EParamTypes.Route:
-                        bool exists;
+                    case EParamTypes.Route:
                         object curValue;
                         var suc = RalsaTiaCore.GetPropertyValueByRoute(
                             CurrentCalcChipModel,
                             param.GetString(),
-                            out exists,
+                            out _,
                             out curValue);
                         // Passing the string "0" keeps the failed-route result convertible to
                         // decimal.
                         dataMap.Add(pair.Key, Convert.ToDecimal(suc ? curValue : "0"));
                         break;
 
-                    case Common.EParamTypes.Register:
+                    case EParamTypes.Register:
                         int rIndex; byte begin, end;
                         var rValues = param.GetString().Trim(new[] { '[', ']' }).Split(new[] { '-' });
                         var rName = rValues[0];
@@ -667,7 +659,7 @@ namespace RalsaTia.Core
                 formula = formula.Replace(key, dataMap[key].ToString());
             }
 
-            return Common.FormulaUtils.CalcExpression(formula);
+            return FormulaUtils.CalcExpression(formula);
         }
 
     }

@@ -113,27 +113,26 @@ namespace RalsaTia.Core
         /// <param name="filename">芯片打包文件</param>
         public bool ImportChipPackageFromBin(string filename, out ChipHeader header)
         {
-            bool readSuccessed = false;
             header = new ChipHeader("Unknown Chip", 597, "", "", "");
-            readSuccessed = ChipPackagesSupports.Instance.ChipPackageBinToBuffer(filename, out byte[] bytes);
+            bool readSuccessed = ChipPackagesSupports.Instance.ChipPackageBinToBuffer(filename, out byte[] bytes);
             RamTable ramtable = null;
-            ZipFile mZipFile = null;
+            ZipFile zipFile = null;
             ChipModel chipModel;
             try
             {
                 if (readSuccessed)
                 {
-                    using (MemoryStream mMemoryStream = new MemoryStream(bytes))
+                    using (MemoryStream packageStream = new MemoryStream(bytes))
                     {
-                        mZipFile = ZipFile.Read(mMemoryStream);
+                        zipFile = ZipFile.Read(packageStream);
 
-                        var dsls = mZipFile.Entries.Where(x => x.FileName.EndsWith(".dsl"));
-                        var ops = mZipFile.Entries.Where(x => x.FileName.EndsWith(".op"));
-                        var ramEntry = mZipFile.Entries.FirstOrDefault(x => x.FileName.EndsWith(".ram"));
-                        var ctsEntry = mZipFile.Entries.FirstOrDefault(x => x.FileName.EndsWith(".ct"));
-                        var registersEntry = mZipFile.Entries.FirstOrDefault(x => x.FileName.EndsWith("registers"));
-                        var uidesEntry = mZipFile.Entries.FirstOrDefault(x => x.FileName.EndsWith("uidesigner"));
-                        var dllEntry = mZipFile.Entries.FirstOrDefault(x => x.FileName.EndsWith(".dll"));
+                        var dsls = zipFile.Entries.Where(x => x.FileName.EndsWith(".dsl"));
+                        var ops = zipFile.Entries.Where(x => x.FileName.EndsWith(".op"));
+                        var ramEntry = zipFile.Entries.FirstOrDefault(x => x.FileName.EndsWith(".ram"));
+                        var ctsEntry = zipFile.Entries.FirstOrDefault(x => x.FileName.EndsWith(".ct"));
+                        var registersEntry = zipFile.Entries.FirstOrDefault(x => x.FileName.EndsWith("registers"));
+                        var uidesEntry = zipFile.Entries.FirstOrDefault(x => x.FileName.EndsWith("uidesigner"));
+                        var dllEntry = zipFile.Entries.FirstOrDefault(x => x.FileName.EndsWith(".dll"));
 
                         using (MemoryStream mms = new MemoryStream())
                         {
@@ -174,7 +173,7 @@ namespace RalsaTia.Core
                         }
 
 
-                        if (LoadChipFormulasAndOperatorsFromZipEntries(chipModel, dsls, ops, out object fCount, out object oCount))
+                        if (LoadChipFormulasAndOperatorsFromZipEntries(chipModel, dsls, ops, out int fCount, out int oCount))
                         {
                             MessageCenter.PushMessageByType(string.Format("读取芯片私有公式和算子 公式数：{0} 算子数：{1}", fCount, oCount), EMessageClass.Information);
                         }
@@ -228,12 +227,12 @@ namespace RalsaTia.Core
             }
             finally
             {
-                mZipFile?.Dispose();
+                zipFile?.Dispose();
             }
 
         }
 
-        private bool LoadChipFormulasAndOperatorsFromZipEntries(ChipModel chipModel, IEnumerable<ZipEntry> dsls, IEnumerable<ZipEntry> ops, out object fCount, out object oCount)
+        private bool LoadChipFormulasAndOperatorsFromZipEntries(ChipModel chipModel, IEnumerable<ZipEntry> dsls, IEnumerable<ZipEntry> ops, out int fCount, out int oCount)
         {
 
             fCount = 0; oCount = 0;
@@ -246,9 +245,9 @@ namespace RalsaTia.Core
                 {
                     fileEntry.Extract(mms);
                     var script = Encoding.UTF8.GetString(mms.ToArray()).Split('\n').Select(x => x.Trim('\r', ' ', '\t'));
-                    if (ChipDSLParser.ParseLines(script, out DSLScript mws, "privateformula"))
+                    if (ChipDSLParser.ParseLines(script, out DSLScript dslScript, "privateformula"))
                     {
-                        if (ChipFormulaParser.Parse(mws, out FormulaData tFormula))
+                        if (ChipFormulaParser.Parse(dslScript, out FormulaData tFormula))
                         {
                             customformulas.Add(tFormula);
                         }
@@ -262,9 +261,9 @@ namespace RalsaTia.Core
                 {
                     fileEntry.Extract(mms);
                     var script = Encoding.UTF8.GetString(mms.ToArray()).Split('\n');
-                    if (ChipDSLParser.ParseLines(script, out DSLScript mws, "privateoperator"))
+                    if (ChipDSLParser.ParseLines(script, out DSLScript dslScript, "privateoperator"))
                     {
-                        if (ChipFormulaOperatorParser.Parse(mws, out FormulaOperatorData tOperator))
+                        if (ChipFormulaOperatorParser.Parse(dslScript, out FormulaOperatorData tOperator))
                         {
                             customoperators.Add(tOperator);
                         }
@@ -283,11 +282,7 @@ namespace RalsaTia.Core
         /// </summary>
         public bool LoadChipPackages(bool isCompressedFiles)
         {
-            if (isCompressedFiles)
-            {
-
-            }
-            else
+            if (!isCompressedFiles)
             {
                 var dirs = Directory.GetDirectories(chipPackagesFolder);
                 var packages = Directory.GetFiles(chipPackagesFolder).Where(x => x.EndsWith(".bin"));
@@ -339,9 +334,9 @@ namespace RalsaTia.Core
 
             foreach (var filteredFile in filteredFiles)
             {
-                if (ChipDSLParser.ParseLines(File.ReadAllLines(filteredFile), out DSLScript mws, "privateformula"))
+                if (ChipDSLParser.ParseLines(File.ReadAllLines(filteredFile), out DSLScript dslScript, "privateformula"))
                 {
-                    if (ChipFormulaParser.Parse(mws, out FormulaData tFormula))
+                    if (ChipFormulaParser.Parse(dslScript, out FormulaData tFormula))
                     {
                         formulas.Add(tFormula);
                     }
@@ -350,11 +345,11 @@ namespace RalsaTia.Core
 
             foreach (var filteredFile in filteredOperatorFiles)
             {
-                if (ChipDSLParser.ParseLines(File.ReadAllLines(filteredFile), out DSLScript mws, "privateoperator"))
+                if (ChipDSLParser.ParseLines(File.ReadAllLines(filteredFile), out DSLScript dslScript, "privateoperator"))
                 {
-                    if (ChipFormulaOperatorParser.Parse(mws, out FormulaOperatorData tFormula))
+                    if (ChipFormulaOperatorParser.Parse(dslScript, out FormulaOperatorData formulaOperator))
                     {
-                        operators.Add(tFormula);
+                        operators.Add(formulaOperator);
                     }
                 }
             }
@@ -375,9 +370,9 @@ namespace RalsaTia.Core
 
         }
 
-        private bool GetChipRamTableFromPackageBuffer(byte[] enMemS, out RamTable ramtable)
+        private bool GetChipRamTableFromPackageBuffer(byte[] buffer, out RamTable ramtable)
         {
-            return RamTableParser.LoadRamTableFromBuffer(enMemS, out ramtable);
+            return RamTableParser.LoadRamTableFromBuffer(buffer, out ramtable);
         }
 
         private bool GetChipUIConfigsFromPackageDir(string dir, out UIConfigData uiConfigData)
@@ -403,16 +398,16 @@ namespace RalsaTia.Core
                 return false;
             }
 
-            var mwsFile = files.FirstOrDefault(x => x.Contains(Define.ChipPackageIncludeFiles[0]));
+            var chipFile = files.FirstOrDefault(x => x.Contains(Define.ChipPackageIncludeFiles[0]));
 
-            return ChipDataParser.LoadChipModelFromFile(mwsFile, out chipModel);
+            return ChipDataParser.LoadChipModelFromFile(chipFile, out chipModel);
         }
 
         internal void LoadChipExtraDllConfigs(ChipDllExtraBase chipDllExtraBase)
         {
-            var cmc = new ChipShellMethodsContext(chipDllExtraBase.ChipId, chipDllExtraBase.Version);
-            chipDllExtraBase.ApplyShellMethods(cmc);
-            RalsaTiaCore.StoreChipShellMethods(chipDllExtraBase.ChipId, chipDllExtraBase.Version, cmc.ShellMethods);
+            var shellMethodsContext = new ChipShellMethodsContext(chipDllExtraBase.ChipId, chipDllExtraBase.Version);
+            chipDllExtraBase.ApplyShellMethods(shellMethodsContext);
+            RalsaTiaCore.StoreChipShellMethods(chipDllExtraBase.ChipId, chipDllExtraBase.Version, shellMethodsContext.ShellMethods);
 
             var cmds = new ChipDllExtraCmdsContext();
             chipDllExtraBase.ApplyExtraUICommands(cmds);

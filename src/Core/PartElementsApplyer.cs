@@ -91,7 +91,7 @@ namespace RalsaTia.Core
                 string.Format("{0:X4}", regs[i].b));
             }
 
-            dsRule.AddDataChangedEventHandlerMethod?.Invoke(eObj, new DataGridDataChangedEventHandler((s, ev) => DataChangedHandler(s, ev, instanceIndex)));
+            dsRule.AddDataChangedEventHandlerMethod?.Invoke(eObj, (s, ev) => DataChangedHandler(s, ev, instanceIndex));
             if (instanceIndex == 0)
             {
                 DomainCurrent.SetCurrentRegistersDataGrid(eObj);

@@ -55,10 +55,10 @@ namespace RalsaTia.Core
             var itemsList = new List<IDataConstructorItem>();
             // Every constructor item must implement IDataConstructorItem, otherwise this cast
             // throws InvalidCastException.
-            foreach (var i in rule.DataConstructors)
+            foreach (var constructorItem in rule.DataConstructors)
             {
                 // 强制类型转换
-                itemsList.Add((IDataConstructorItem)i);
+                itemsList.Add((IDataConstructorItem)constructorItem);
             }
             // 创建一个新的数据构造者对象
             var constructorObj = new DataConstructorInternal(rule.ChipId, typeof(TSource), rule.ChipVersion, itemsList.ToArray());
@@ -228,9 +228,7 @@ namespace RalsaTia.Core
             // 【转换】
             if (DataContainer.GetChipDataInterop(header.Id, header.Version, route, out var interop))
             {
-                var getter = interop.Item2;
-                var tmp = getter?.Invoke(accessor);
-                data = tmp;
+                data = interop.Item2?.Invoke(accessor);
             }
             // Boolean properties are returned as the integer 1 or 0 instead of as a bool, so
             // callers can treat them like one-bit register values.
@@ -304,10 +302,10 @@ namespace RalsaTia.Core
         }
 
 
-        private static Dictionary<RegisterTargetKey, ushort> registerValueSetters = new Dictionary<RegisterTargetKey, ushort>();
+        private static Dictionary<RegisterTargetKey, ushort> changedRegisterValues = new Dictionary<RegisterTargetKey, ushort>();
 
 
-        private static Dictionary<string, object> routeValueSetters = new Dictionary<string, object>();
+        private static Dictionary<string, object> changedRouteValues = new Dictionary<string, object>();
 
         private static IEnumerable<RegisterRangeValueItem> CastToRegisterRangeValueItems(IEnumerable<RegisterRangeItem> regRangeItems, CustomRange customRange)
         {
@@ -353,18 +351,16 @@ namespace RalsaTia.Core
 
             // If the write throws, the error is only reported and the method carries on, so the
             // dependent properties below are still recomputed from whatever the model now holds.
-            ushort old = 0;
             try
             {
-                old = Convert.ToUInt16(val);
                 // The model call takes the end bit before the begin bit. The range runs from
                 // beginIndex (low) to endIndex (high).
-                model.SetRegisterValue(regName, regIndex, endIndex, beginIndex, old);
+                model.SetRegisterValue(regName, regIndex, endIndex, beginIndex, val);
                 if (model == DomainCurrent.CurrentChipModel)
                 {
                     // The grid is refreshed only when the model being written is the one currently
                     // shown, so writes to other models never touch the visible register table.
-                    DomainCurrent.ForceSetCurrentRegistersDataGridValue(regName, regIndex, beginIndex, endIndex, old);
+                    DomainCurrent.ForceSetCurrentRegistersDataGridValue(regName, regIndex, beginIndex, endIndex, val);
                 }
             }
             catch (Exception ex)
@@ -376,8 +372,8 @@ namespace RalsaTia.Core
             // 现在的目的，是将理清所有寄存器的关系：尤其是那些需要多寄存器数值来拼接完整值的属性
 
             // 开始寻找关联并添加至读取队列
-            var result = model.GetRegisterValue(regName, regIndex, 15, 0);
-            MessageCenter.PushMessageByType($"寄存器值改变：RegName:{regName} RegIndex:{regIndex} Value:0x{result:X4}", EMessageClass.Information);
+            var registerValue = model.GetRegisterValue(regName, regIndex, 15, 0);
+            MessageCenter.PushMessageByType($"寄存器值改变：RegName:{regName} RegIndex:{regIndex} Value:0x{registerValue:X4}", EMessageClass.Information);
             var caseRange = new CustomRange(beginIndex, endIndex);
             var regRangeValueItemList = new List<Tuple<string, RegisterRangeValueItem>>();
             // Only bindings whose bit range overlaps the written bits and that sit on the same
@@ -409,12 +405,11 @@ namespace RalsaTia.Core
                 {
                     // https://stackoverflow.com/questions/7217822/generic-c-sharp-value-cast-and-properties-normal-or-strange-behavior
 
-                    old = Convert.ToUInt16(valueFromProp);
+                    ushort propBits = Convert.ToUInt16(valueFromProp);
                     // The slice is read from the register as written and put into the property
                     // below the binding's lowest bit (Value), as a switch reads it.
-                    var newValue = result;
-                    var newBitsValue = NumberUtils.GetBitsValue(newValue, (byte)regRangeValueItem.BitRange.Max, (byte)regRangeValueItem.BitRange.Min);
-                    valueFromProp = NumberUtils.SetBitsValue(ref old, (byte)(regRangeValueItem.BitRange.Max - (decimal)regRangeValueItem.Value), (byte)(regRangeValueItem.BitRange.Min - (decimal)regRangeValueItem.Value), newBitsValue);
+                    var newBitsValue = NumberUtils.GetBitsValue(registerValue, (byte)regRangeValueItem.BitRange.Max, (byte)regRangeValueItem.BitRange.Min);
+                    valueFromProp = NumberUtils.SetBitsValue(ref propBits, (byte)(regRangeValueItem.BitRange.Max - (decimal)regRangeValueItem.Value), (byte)(regRangeValueItem.BitRange.Min - (decimal)regRangeValueItem.Value), newBitsValue);
                 }
                 SetPropertyValueByRoute(model, item.Item1, valueFromProp);
             }
@@ -446,14 +441,14 @@ namespace RalsaTia.Core
         {
             // The per-call tracking maps are cleared at the public entry, so they only describe
             // the property changes made by a single top-level set.
-            registerValueSetters.Clear();
-            routeValueSetters.Clear();
+            changedRegisterValues.Clear();
+            changedRouteValues.Clear();
             SetPropertyValueByRoutePrivate(chipModel, route, value);
-            if (DomainCurrent.IsRegInitToProperties || !routeValueSetters.ContainsKey(route)) return;
+            if (DomainCurrent.IsRegInitToProperties || !changedRouteValues.ContainsKey(route)) return;
             var target = route.Split('/');
-            DataSynchronous.FormulasAttachLogic(chipModel, target[0], target[1], ref routeValueSetters, ref registerValueSetters);
+            DataSynchronous.FormulasAttachLogic(chipModel, target[0], target[1], ref changedRouteValues, ref changedRegisterValues);
             if (chipModel != DomainCurrent.CurrentChipModel) return;
-            var changed = routeValueSetters.ToList();
+            var changed = changedRouteValues.ToList();
             foreach (var pair in changed.Where(x => DataContainer.IsUIDataDrivenItemsExisting(chipModel.Header.Id, chipModel.Header.Version, x.Key)))
             {
                 foreach (var item in DataContainer.FindUIDataDrivenItems(chipModel.Header.Id, chipModel.Header.Version, pair.Key).ToList())
@@ -478,17 +473,17 @@ namespace RalsaTia.Core
 
             var target = route.Split('/');
             var evt = chipModel.GetRouteValueType(route);
-            var desval = value;
+            var convertedValue = value;
             try
             {
-                value.ToString().BufferToValue(evt, out desval);
+                value.ToString().BufferToValue(evt, out convertedValue);
             }
             catch (Exception ex)
             {
                 MessageCenter.PushMessageByType("数值转换时发生了异常 路由名：" + route, EMessageClass.Error);
                 throw ex;
             }
-            value = desval;
+            value = convertedValue;
 
 
             // 存在回调的寄存器类型，需要同时修改相邻的寄存器数值
@@ -540,13 +535,13 @@ namespace RalsaTia.Core
                 // 设置芯片模型的属性值
                 chipModel.SetPropertyValue(target[0], target[1], value);
 
-                if (routeValueSetters.ContainsKey(route))
+                if (changedRouteValues.ContainsKey(route))
                 {
-                    routeValueSetters[route] = value;
+                    changedRouteValues[route] = value;
                 }
                 else
                 {
-                    routeValueSetters.Add(route, value);
+                    changedRouteValues.Add(route, value);
                 }
             }
         }
@@ -590,28 +585,28 @@ namespace RalsaTia.Core
             if (!dynamicDataMap.ContainsKey(key))
             {
                 // An unknown key returns null, which cannot be told apart from a stored null.
-                return default;
+                return null;
             }
             return dynamicDataMap[key];
         }
 
-        private static readonly Dictionary<string, ShellMethod> coreMethodsMap = new Dictionary<string, ShellMethod>();
+        private static readonly Dictionary<string, ShellMethod> shellMethodsMap = new Dictionary<string, ShellMethod>();
         internal static void StoreShellMethod(string key, ShellMethod method)
         {
-            if (coreMethodsMap.ContainsKey(key))
+            if (shellMethodsMap.ContainsKey(key))
             {
-                coreMethodsMap[key] = method;
+                shellMethodsMap[key] = method;
             }
             else
             {
-                coreMethodsMap.Add(key, method);
+                shellMethodsMap.Add(key, method);
             }
         }
         internal static ShellMethod GetStoredShellMethod(string key)
         {
-            if (coreMethodsMap.ContainsKey(key))
+            if (shellMethodsMap.ContainsKey(key))
             {
-                return coreMethodsMap[key];
+                return shellMethodsMap[key];
             }
             return null;
         }

@@ -69,10 +69,10 @@ namespace RalsaTia.Core
             }
             UIGenerateRule useGenRule = null;
 
-            foreach (IUIEngineConstructorRule ctrorRule in ConstructorRules)
+            foreach (IUIEngineConstructorRule constructorRule in ConstructorRules)
             {
-                useGenRule = new UIGenerateRule(ctrorRule.Name, ctrorRule.ConstructorRuleCommonSettingItem);
-                IEnumerable<KeyValuePair<string, UIGenerateRuleItem>> genRuleItems = ctrorRule.GenItems.Select(x => new KeyValuePair<string, UIGenerateRuleItem>(x.ControlName, CastToGenerateRuleItem(x)));
+                useGenRule = new UIGenerateRule(constructorRule.Name, constructorRule.ConstructorRuleCommonSettingItem);
+                IEnumerable<KeyValuePair<string, UIGenerateRuleItem>> genRuleItems = constructorRule.GenItems.Select(x => new KeyValuePair<string, UIGenerateRuleItem>(x.ControlName, CastToGenerateRuleItem(x)));
                 foreach (KeyValuePair<string, UIGenerateRuleItem> ruleItemKV in genRuleItems)
                 {
                     // The first item under a key wins. Later ones are reported and dropped.
@@ -98,8 +98,7 @@ namespace RalsaTia.Core
                 DataContainer.AddUIGenerateRule(useGenRule);
             }
 
-            bool isSucceed = true;
-            return isSucceed;
+            return true;
         }
 
         #region UI容器相关方法
@@ -124,7 +123,7 @@ namespace RalsaTia.Core
         public bool GetUIElement<TUIElement>(string containerName, string elementName,out TUIElement element) where TUIElement : class
         {
             var elementsOverload = GetOverload(containerName);
-            element = default(TUIElement);
+            element = null;
             // Lookup fails when no host is registered for the container, even if elements were
             // generated for it before.
             if (elementsOverload == null)
@@ -160,8 +159,7 @@ namespace RalsaTia.Core
             {
                 return null;
             }
-            var b = DomainContainerOverloads[containerName];
-            return b;
+            return DomainContainerOverloads[containerName];
         }
 
         public string CurrentInjectingContainerName => currentInjectingContainerName;
@@ -315,7 +313,6 @@ namespace RalsaTia.Core
             }
             var commonSetting = genRule.CommonSettingItem;
             var idSetter = commonSetting.IdentifySetter;
-            var idGetter = commonSetting.IdentifyGetter;
             var containerRuleItem = genRule.RuleItems[targetOverloadTypeName];
             // The host is cleared before the old map entries are removed, so the map never points
             // at controls that are still shown from an earlier build.
@@ -411,7 +408,7 @@ namespace RalsaTia.Core
                 if (elemRule.EventRegistersMap.ContainsKey(elemRule.BindingBehaviourItem.BindEventName))
                 {
                     EventRegisterItem eRegItem = elemRule.EventRegistersMap[elemRule.BindingBehaviourItem.BindEventName];
-                    eRegItem.EvHandlerApplyer?.Invoke(eObj, new CustomEventHandler((s, ev) =>
+                    eRegItem.EvHandlerApplyer?.Invoke(eObj, (s, ev) =>
                     {
                         // No value is forwarded from a control that the dispose check reports as
                         // disposed.
@@ -425,14 +422,13 @@ namespace RalsaTia.Core
                         {
                             RalsaTiaCore.SetPropertyValueByRoute(DomainCurrent.CurrentChipModel, e.RouteBinding, fwdValue);
                         }
-                    }));
+                    });
                 }
                 // Registered under chip id, chip version and route, so that later model changes
                 // can drive this control.
                 var dataDrivenItem = new UIEngineDataDrivenItem(eObj, (src, data) =>
                 {
-                    string elemName = e.Name;
-                    MessageCenter.PushMessageByType($"UI元素初始化设值：elementName:{elemName}  Value:{data}", EMessageClass.Information);
+                    MessageCenter.PushMessageByType($"UI元素初始化设值：elementName:{e.Name}  Value:{data}", EMessageClass.Information);
                     elemRule.BindingBehaviourItem.Setter?.Invoke(src, data);
                 }, GetForwardValueFromUIControl);
                 DataContainer.AddUIDataDrivenItem(currentChipId, currentChipVersion, e.RouteBinding, dataDrivenItem);
@@ -466,7 +462,7 @@ namespace RalsaTia.Core
                 {
                     var cmd = useUICmds[cmdName];
                     string cName = container.Name;
-                    eRegItem.EvHandlerApplyer?.Invoke(eObj, new CustomEventHandler((s, ev) =>
+                    eRegItem.EvHandlerApplyer?.Invoke(eObj, (s, ev) =>
                     {
                         //宿主刷新的时候 禁止执行任何事件
                         if (isContainerInjecting || cName == currentInjectingContainerName)
@@ -474,8 +470,7 @@ namespace RalsaTia.Core
                             return;
                         }
                         cmd?.Execute(new object[] { s, ev });
-                    }));
-                    continue;
+                    });
                 }
             }
             //嵌套面板元素的生成
@@ -619,7 +614,7 @@ namespace RalsaTia.Core
         /// </summary>
         private bool CheckDataGridMethods(UIGenerateRuleItem generateRuleItem, out string msg)
         {
-            List<KeyValuePair<string, object>> funcAM = new List<KeyValuePair<string, object>>
+            List<KeyValuePair<string, object>> dataGridMethods = new List<KeyValuePair<string, object>>
             {
                 new KeyValuePair<string, object>(nameof(UIGenerateRuleItem.DataGridAddColumnAct) , generateRuleItem.DataGridAddColumnAct),
                 new KeyValuePair<string, object>(nameof(UIGenerateRuleItem.DataGridAddRowAct) , generateRuleItem.DataGridAddRowAct),
@@ -634,7 +629,7 @@ namespace RalsaTia.Core
                 new KeyValuePair<string, object>(nameof(UIGenerateRuleItem.AddDataChangedEventHandlerMethod),generateRuleItem.AddDataChangedEventHandlerMethod),
             };
             // On failure the message gets a header line in front of it.
-            var isValid = DiagnosticsMethods.CheckIEnumerableAllNotNull(funcAM, out msg);
+            var isValid = DiagnosticsMethods.CheckIEnumerableAllNotNull(dataGridMethods, out msg);
             if (!isValid)
             {
                 string strHeader = "数据网格方法组存在为未配置的项\r\n";
@@ -647,9 +642,7 @@ namespace RalsaTia.Core
 
         internal bool IsContainerExisted(string containerName)
         {
-            var target = FindContainer(containerName);
-            bool isExisted = target != null;
-            return isExisted;
+            return FindContainer(containerName) != null;
         }
 
         /// <summary>
