@@ -19,10 +19,10 @@ namespace RalsaTia.Data
     /// Parses the whole template only to read the header; the model is dropped and no register file
     /// is loaded.
     /// </summary>
-    public static bool CheckChipTemplateFile(string tempFileName, out ChipHeader chipHeader)
+    public static bool CheckChipTemplateFile(string templateFileName, out ChipHeader chipHeader)
     {
       chipHeader = null;
-      if (!FileUtils.ReadBytesFromFile(tempFileName, out var buffer))
+      if (!FileUtils.ReadBytesFromFile(templateFileName, out var buffer))
       {
         return false;
       }
@@ -58,8 +58,7 @@ namespace RalsaTia.Data
         return false;
       }
 
-      var res = LoadChipModelFromBuffer(buffer, fileName, out chipModel);
-      if (!res)
+      if (!LoadChipModelFromBuffer(buffer, fileName, out chipModel))
       {
         return false;
       }
@@ -99,8 +98,8 @@ namespace RalsaTia.Data
     /// <returns></returns>
     public static bool LoadChipModelFromBuffer(byte[] buffer,string name, out ChipModel chipModel)
     {
-      var lineContent = Encoding.UTF8.GetString(buffer);
-      var lines = lineContent.Split('\n').Select(x=>x.TrimEnd('\r',' ','\t')).ToArray();
+      var text = Encoding.UTF8.GetString(buffer);
+      var lines = text.Split('\n').Select(x=>x.TrimEnd('\r',' ','\t')).ToArray();
 
       // The name is used both as file name and as script name.
       return ParseChipData(lines, name, name, out chipModel);
@@ -115,9 +114,9 @@ namespace RalsaTia.Data
     public static bool LoadChipRegistersConfigByBuffer(byte[] buffer, ChipModel chipModel)
     {
       //获得寄存器数量
-      var regsNumVal = (int)chipModel.PropertyMapField["infos_base"].Get<DValue>("RegistersAmount").Value;
+      var registerCount = (int)chipModel.PropertyMapField["infos_base"].Get<DValue>("RegistersAmount").Value;
       var chipConfig = new ChipRegistersConfig();
-      chipConfig.InitRegisters(regsNumVal);
+      chipConfig.InitRegisters(registerCount);
       // The config is registered only when both parsing and applying to the model succeed.
       if (chipConfig.FromBuffer(buffer, "RegCfg:"+chipModel.Header.Name))
       {
@@ -153,7 +152,6 @@ namespace RalsaTia.Data
       if (!ChipDSLParser.ParseLines(lines, out DSLScript script, scriptName))
         return false;
 
-      var resultMap = new Dictionary<string, object>();
       ChipModel model = null;
 
       //解析芯片头部
@@ -229,8 +227,8 @@ namespace RalsaTia.Data
       var infosMap = chipModel.PropertyMapField["infos_base"];
 
       //获得寄存器数量
-      var regsNumVal = (int)infosMap.Get<DValue>("RegistersAmount").Value;
-      chipConfig.InitRegisters(regsNumVal);
+      var registerCount = (int)infosMap.Get<DValue>("RegistersAmount").Value;
+      chipConfig.InitRegisters(registerCount);
 
       if (chipConfig.FromFile(fileName))
       {
@@ -256,26 +254,25 @@ namespace RalsaTia.Data
       var chipVersion = string.Empty;
       var chipDesc = string.Empty;
       var chipComments = string.Empty;
-      foreach (var t in configLines)
+      foreach (var definition in configLines)
       {
-        switch (t.Name)
+        switch (definition.Name)
         {
           case "Name":
-            chipName = t.Items[0];
+            chipName = definition.Items[0];
             break;
           case "ChipId":
-            var idStrVal = t.Items[0];
             // ChipId is written in hexadecimal in the file.
-            chipId = ValueConvert.HexStringToInt(idStrVal);
+            chipId = ValueConvert.HexStringToInt(definition.Items[0]);
             break;
           case "Version":
-            chipVersion = t.Items[0];
+            chipVersion = definition.Items[0];
             break;
           case "Desc":
-            chipDesc = t.Items[0];
+            chipDesc = definition.Items[0];
             break;
           case "Comments":
-            chipComments = t.Items[0];
+            chipComments = definition.Items[0];
             break;
         }
       }

@@ -75,10 +75,10 @@ namespace RalsaTia.Data
     /// <returns></returns>
     public bool FromBuffer(byte[] buffer, string name)
     {
-      var lineContent = Encoding.UTF8.GetString(buffer);
+      var text = Encoding.UTF8.GetString(buffer);
       // Lines are split on '\n' and trailing '\r', spaces and tabs are trimmed, so files with CRLF
       // or LF endings parse the same way.
-      var lines = lineContent.Split('\n').Select(x => x.TrimEnd('\r', ' ', '\t')).ToArray();
+      var lines = text.Split('\n').Select(x => x.TrimEnd('\r', ' ', '\t')).ToArray();
       // Only the first line is checked to tell whether this is a register configuration file; an
       // empty buffer still yields one empty line here.
       if (!FileUtils.IsVaildChipRegisterFileLinesByOneLine(lines.First().Trim(' ', '\t')))
@@ -99,9 +99,9 @@ namespace RalsaTia.Data
       MessageCenter.PushMessageByType(string.Format("默认寄存器配置读取完毕：寄存器组数：{0}", defValsBlock.Registers.Count),
                                       EMessageClass.Information);
 
-      var attachRetItemsBlock = script.FindBlock("attach_properties") as AttachRegItemsBlock;
-      RegAttachItems.AddRange(attachRetItemsBlock.RegisterAttachItems);
-      MessageCenter.PushMessageByType(string.Format("寄存器对属性映射项读取完毕：项数：{0}", attachRetItemsBlock.RegisterAttachItems.Count),
+      var attachRegItemsBlock = script.FindBlock("attach_properties") as AttachRegItemsBlock;
+      RegAttachItems.AddRange(attachRegItemsBlock.RegisterAttachItems);
+      MessageCenter.PushMessageByType(string.Format("寄存器对属性映射项读取完毕：项数：{0}", attachRegItemsBlock.RegisterAttachItems.Count),
                                       EMessageClass.Information);
       return true;
     }
@@ -121,10 +121,10 @@ namespace RalsaTia.Data
     /// values than that count throws IndexOutOfRangeException, and fewer leave the remaining
     /// registers at zero.
     /// </summary>
-    void DefaultValuesProcessor(List<HexRGBVItem> defaultValuesTuples)
+    void DefaultValuesProcessor(List<HexRGBVItem> defaultValues)
     {
-      for (var i = 0; i < defaultValuesTuples.Count; i++)
-        DefaultRegisterValues[i] = defaultValuesTuples[i];
+      for (var i = 0; i < defaultValues.Count; i++)
+        DefaultRegisterValues[i] = defaultValues[i];
     }
   }
 }

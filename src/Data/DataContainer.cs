@@ -338,19 +338,19 @@ namespace RalsaTia.Data
                 return false;
             // The inner Dictionary and Lists are not thread safe, so concurrent adds for the same
             // chip and version can corrupt them.
-            var transItemsColl = _UIEngineDataDrivenItemsMap[k];
-            if (!transItemsColl.ContainsKey(route))
+            var itemsByRoute = _UIEngineDataDrivenItemsMap[k];
+            if (!itemsByRoute.ContainsKey(route))
             {
-                transItemsColl.Add(route, new List<UIEngineDataDrivenItem>());
+                itemsByRoute.Add(route, new List<UIEngineDataDrivenItem>());
             }
-            var transItems = transItemsColl[route];
+            var routeItems = itemsByRoute[route];
             // At most one item per UI element is kept for a route; a second item for the same
             // element is dropped and still reported as success.
-            if (transItems.Exists(x => x.UIElement == dataDrivenItem.UIElement))
+            if (routeItems.Exists(x => x.UIElement == dataDrivenItem.UIElement))
             {
                 return true;
             }
-            transItems.Add(dataDrivenItem);
+            routeItems.Add(dataDrivenItem);
             return true;
         }
         /// <summary>
@@ -364,8 +364,8 @@ namespace RalsaTia.Data
             var k = new ChipVersionKey(chipId, chipVersion);
             if (!_UIEngineDataDrivenItemsMap.ContainsKey(k))
                 return false;
-            var transItemsColl = _UIEngineDataDrivenItemsMap[k];
-            return transItemsColl.ContainsKey(route) && transItemsColl[route].Count > 0;
+            var itemsByRoute = _UIEngineDataDrivenItemsMap[k];
+            return itemsByRoute.ContainsKey(route) && itemsByRoute[route].Count > 0;
         }
         /// <summary>
         /// 查询全部的数据驱动项
@@ -380,15 +380,15 @@ namespace RalsaTia.Data
                 MessageCenter.PushMessageByType(string.Format("未能寻找到芯片类型约束的数据驱动项列表 chipid:{0} chipVersion:{1}", chipId, chipVersion), EMessageClass.Error);
                 return Enumerable.Empty<UIEngineDataDrivenItem>();
             }
-            var transItemsColl = _UIEngineDataDrivenItemsMap[k];
-            if (!transItemsColl.ContainsKey(route))
+            var itemsByRoute = _UIEngineDataDrivenItemsMap[k];
+            if (!itemsByRoute.ContainsKey(route))
             {
                 MessageCenter.PushMessageByType("未能寻找到路由约束的数据驱动项列表 route:" + route, EMessageClass.Error);
                 return Enumerable.Empty<UIEngineDataDrivenItem>();
             }
             // The live list is returned, so a caller enumerating it while items are added for the
             // same route can get an InvalidOperationException.
-            return transItemsColl[route];
+            return itemsByRoute[route];
         }
         #endregion
 

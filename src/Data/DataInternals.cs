@@ -13,7 +13,7 @@ namespace RalsaTia.Data {
     #region ====Internal Used DataMethods And Records====
     internal static class DataMethods {
 
-        private static readonly Type eValueTypeObj = typeof(EParamTypes);
+        private static readonly Type paramTypesType = typeof(EParamTypes);
 
         public static IEnumerable<KeyValuePair<string, Param>> CastToKVParams(IEnumerable<DefinitionLine> definitionLines) {
             foreach (DefinitionLine definition in definitionLines) {
@@ -24,7 +24,7 @@ namespace RalsaTia.Data {
                 // The first item names an EParamTypes member and is parsed case-sensitively; an
                 // unknown name throws. Because this is an iterator, the exception surfaces while
                 // the caller enumerates, after earlier parameters have already been added.
-                param.ParamType = (EParamTypes)Enum.Parse(eValueTypeObj, definition.Items[0]);
+                param.ParamType = (EParamTypes)Enum.Parse(paramTypesType, definition.Items[0]);
                 yield return new KeyValuePair<string, Param>(definition.Name, param);
             }
 
@@ -40,12 +40,12 @@ namespace RalsaTia.Data {
     internal static class DefaultConfigs {
         //设定配置默认的芯片模型数据中的芯片寄存器状态
         public static bool LoadChipModelDefaultRegisters(ChipModel chipModel, ChipRegistersConfig chipRegistersConfig) {
-            int rOpSize = chipRegistersConfig.DefaultRegisterValues.Length;
-            chipModel.SetRegisterSize(rOpSize);//根据配置信息应用芯片寄存器数量
+            int registerCount = chipRegistersConfig.DefaultRegisterValues.Length;
+            chipModel.SetRegisterSize(registerCount);//根据配置信息应用芯片寄存器数量
             // With zero registers in the config, SetRegisterSize(0) has already been called before
             // false is returned.
-            if (rOpSize > 0) {
-                for (int i = 0; i < rOpSize; i++) {
+            if (registerCount > 0) {
+                for (int i = 0; i < registerCount; i++) {
                     HexRGBVItem item = chipRegistersConfig.DefaultRegisterValues[i];
                     chipModel.SetRegister("R", i, item.r); chipModel.SetRegister("G", i, item.g); chipModel.SetRegister("B", i, item.b); chipModel.SetRegister("VR", i, item.vr);
                 }
@@ -74,7 +74,6 @@ namespace RalsaTia.Data {
             this.ResultValueType = resultValueType;
             this.FunctionBlock = functionBlock;
             this.ResultValueAttachKey = resValAttKey;
-            m_Range = default(CustomRange);
         }
         public FormulaData SetRange(decimal min, decimal max) {
             m_Range.Set(min, max);
@@ -131,22 +130,22 @@ namespace RalsaTia.Data {
         public static bool Parse(DSLScript script, out FormulaOperatorData opData) {
             opData = null;
             if (script == null) return false;
-            DefBlock tDefBlock = script.FindBlock("infos_base") as DefBlock;//获取Infos节点
+            DefBlock infosBlock = script.FindBlock("infos_base") as DefBlock;//获取Infos节点
             // Checking first keeps the FirstOrDefault below from returning null and failing on
             // Items[0].
-            if (tDefBlock.Definitions.Exists(x => x.Name == "Name") == false) {
+            if (infosBlock.Definitions.Exists(x => x.Name == "Name") == false) {
                 throw Exceptions.NotFound("公式算子所需要解析的脚本中未能搜寻到算子名");
             }
 
-            string opName = tDefBlock.Definitions.FirstOrDefault(x => x.Name == "Name").Items[0];
+            string opName = infosBlock.Definitions.FirstOrDefault(x => x.Name == "Name").Items[0];
             //获取表达式所在的块
             ExpressionBlock expBlock = script.FindBlock("expression") as ExpressionBlock;
             if (expBlock == null) {
                 throw Exceptions.NotFound("公式算子脚本 " + script.ScriptName + " 未能找到表达式块。");
             }
             opData = new FormulaOperatorData(opName, expBlock);
-            DefBlock tParamsDefBlock = script.FindBlock("params") as DefBlock;
-            foreach (KeyValuePair<string, Param> kv in DataMethods.CastToKVParams(tParamsDefBlock.Definitions)) {
+            DefBlock paramsBlock = script.FindBlock("params") as DefBlock;
+            foreach (KeyValuePair<string, Param> kv in DataMethods.CastToKVParams(paramsBlock.Definitions)) {
                 opData.Params.Add(kv.Key, kv.Value);
             }
 
@@ -159,11 +158,11 @@ namespace RalsaTia.Data {
     /// 用于解析芯片工具导出的公式算法脚本
     /// </summary>
     internal static class ChipFormulaParser {
-        private static readonly Type eValueTypeObj = typeof(EValueTypes);
+        private static readonly Type valueTypesType = typeof(EValueTypes);
         public static bool Parse(DSLScript script, out FormulaData formulaData) {
             formulaData = null;
             if (script == null) return false;
-            DefBlock tDefBlock = script.FindBlock("infos_base") as DefBlock;//获取Infos节点
+            DefBlock infosBlock = script.FindBlock("infos_base") as DefBlock;//获取Infos节点
             //-----
             string uniqueSign = string.Empty;
             // If no ReturnType line is present, UShort is used.
@@ -172,7 +171,7 @@ namespace RalsaTia.Data {
 
             CustomRange dataRange = default(CustomRange); bool useRange = false;
             //获取公式的信息字段
-            foreach (DefinitionLine definition in tDefBlock.Definitions) {
+            foreach (DefinitionLine definition in infosBlock.Definitions) {
                 switch (definition.Name) {
                     case "Name":
                         //获取公式的唯一标识
@@ -180,7 +179,7 @@ namespace RalsaTia.Data {
                         break;
                     case "ReturnType":
                         //返回值类型
-                        resValType = (EValueTypes)Enum.Parse(eValueTypeObj, definition.Items[0]);
+                        resValType = (EValueTypes)Enum.Parse(valueTypesType, definition.Items[0]);
                         break;
                     case "ReturnValueRoute":
                         //返回值路由：此信息可能为空或并且是NotUsed，空则返回值没有指定路径，是NotUsed则不需要使用
@@ -194,8 +193,8 @@ namespace RalsaTia.Data {
                             // The route is expected as "Container/Property"; only the first two
                             // segments are used, and a route without '/' throws an index
                             // exception.
-                            string[] attarray = definition.Items[0].Split(separator: '/');
-                            resValAttachKey = new PropertyFieldKey(attarray[0], attarray[1]);
+                            string[] routeParts = definition.Items[0].Split(separator: '/');
+                            resValAttachKey = new PropertyFieldKey(routeParts[0], routeParts[1]);
                             useResAttach = true;
                         }
                         break;
@@ -299,16 +298,16 @@ namespace RalsaTia.Data {
         /// <summary>
         /// 解析容器配置信息
         /// </summary>
-        private static bool ParseContainersNode(XmlNode containerNodes, ref UIConfigData uiConfigData) {
-            foreach (XmlNode item in containerNodes.ChildNodes) {
-                if (item.NodeType != XmlNodeType.Element) { continue; }
+        private static bool ParseContainersNode(XmlNode containersNode, ref UIConfigData uiConfigData) {
+            foreach (XmlNode containerNode in containersNode.ChildNodes) {
+                if (containerNode.NodeType != XmlNodeType.Element) { continue; }
                 //--
-                XmlAttributeCollection attrs = item.Attributes;
+                XmlAttributeCollection attrs = containerNode.Attributes;
                 //创建容器
                 UIContainer container = new UIContainer();
                 // A missing Layout attribute means Grid; a present one must be an exact
                 // ELayoutType member name.
-                container.Name = attrs["Name"].Value; container.LayoutType = (ELayoutType)(attrs["Layout"]?.Value != null ? (ELayoutType)Enum.Parse(typeof(ELayoutType), attrs["Layout"].Value) : ELayoutType.Grid);
+                container.Name = attrs["Name"].Value; container.LayoutType = attrs["Layout"]?.Value != null ? (ELayoutType)Enum.Parse(typeof(ELayoutType), attrs["Layout"].Value) : ELayoutType.Grid;
                 if (container.LayoutType == ELayoutType.Fill) { 
                     // 当前的容器脚本是铺满类的新脚本类型
                  } else {
@@ -322,7 +321,7 @@ namespace RalsaTia.Data {
                     container.ItemsNumLine = attrs["ItemsNumLine"]?.Value != null ? int.Parse(attrs["ItemsNumLine"]?.Value) : 2;
                 }
                 //取到容器中的Elements子节点
-                XmlNode elements = item.SelectSingleNode("Elements");
+                XmlNode elements = containerNode.SelectSingleNode("Elements");
                 // A container without an Elements node is reported and never added to
                 // UIContainers.
                 if (elements == null) {
@@ -339,7 +338,7 @@ namespace RalsaTia.Data {
                     //分类整理容器[数字格式的ValueTable的容器不读取其命令]
                     if (!(uiElementsList.Count >= 1 && uiElementsList.First().ElementType.Contains("PART"))) {
                         //解析出容器List中的所有的注册的指令信息
-                        XmlNode cmds = item.SelectSingleNode("Commands");
+                        XmlNode cmds = containerNode.SelectSingleNode("Commands");
                         if (cmds != null) {
                             if (!ParseCommandsNode(cmds, ref container)) {
                                 // On failure the container is dropped, even though its elements
@@ -362,15 +361,15 @@ namespace RalsaTia.Data {
         /// <param name="elementsNode"></param>
         /// <param name="elementsList"></param>
         private static bool ParseElementsNode(XmlNode elementsNode, ref List<UIElement> elementsList) {
-            foreach (XmlNode uiElem in elementsNode.ChildNodes) {
-                if (uiElem.NodeType != XmlNodeType.Element) { continue; }
+            foreach (XmlNode elementNode in elementsNode.ChildNodes) {
+                if (elementNode.NodeType != XmlNodeType.Element) { continue; }
                 //--
                 UIElement uiElement = new UIElement();
-                uiElement.Name = uiElem.Attributes["Name"].Value;
-                uiElement.ElementType = uiElem.Attributes["Type"].Value;
-                uiElement.Anchors = EnumUtils.ParseAnchorsString(uiElem.Attributes["Anchors"]?.Value);
-                uiElement.Dock = EnumUtils.ParseDockString(uiElem.Attributes["Dock"]?.Value);
-                uiElement.Padding = StringUtils.ToPadding(uiElem.Attributes["Padding"]?.Value);
+                uiElement.Name = elementNode.Attributes["Name"].Value;
+                uiElement.ElementType = elementNode.Attributes["Type"].Value;
+                uiElement.Anchors = EnumUtils.ParseAnchorsString(elementNode.Attributes["Anchors"]?.Value);
+                uiElement.Dock = EnumUtils.ParseDockString(elementNode.Attributes["Dock"]?.Value);
+                uiElement.Padding = StringUtils.ToPadding(elementNode.Attributes["Padding"]?.Value);
                 // PART elements keep only name, type, anchors, dock and padding; position, size,
                 // commands, binding, properties and child elements are not read for them.
                 if (uiElement.ElementType.Contains("PART"))
@@ -379,10 +378,10 @@ namespace RalsaTia.Data {
                 else
                 {
                     // Missing position and size default to 0, 0 and 80 by 28.
-                    uiElement.X = float.Parse(uiElem.Attributes["X"]?.Value ?? "0");
-                    uiElement.Y = float.Parse(uiElem.Attributes["Y"]?.Value ?? "0");
-                    uiElement.Width = float.Parse(uiElem.Attributes["Width"]?.Value ?? "80");
-                    uiElement.Height = float.Parse(uiElem.Attributes["Height"]?.Value ?? "28");
+                    uiElement.X = float.Parse(elementNode.Attributes["X"]?.Value ?? "0");
+                    uiElement.Y = float.Parse(elementNode.Attributes["Y"]?.Value ?? "0");
+                    uiElement.Width = float.Parse(elementNode.Attributes["Width"]?.Value ?? "80");
+                    uiElement.Height = float.Parse(elementNode.Attributes["Height"]?.Value ?? "28");
                     //可能是新旧不同的容器类型中均会存在，注意使用ElementType的条件需要将搜索条件提出.e.x -> InputField != Input.IndexOf(Field)
                     if (string.IsNullOrWhiteSpace(uiElement.ElementType))
                     {
@@ -392,20 +391,20 @@ namespace RalsaTia.Data {
                         continue;
                     }
                     //--
-                    if (!string.IsNullOrWhiteSpace(uiElem.Attributes["Commands"]?.Value)) { uiElement.Commands.AddRange(uiElem.Attributes["Commands"].Value.Split(',')); }
-                    if (!string.IsNullOrWhiteSpace(uiElem.Attributes["Binding"]?.Value)) { uiElement.RouteBinding = uiElem.Attributes["Binding"].Value; }
+                    if (!string.IsNullOrWhiteSpace(elementNode.Attributes["Commands"]?.Value)) { uiElement.Commands.AddRange(elementNode.Attributes["Commands"].Value.Split(',')); }
+                    if (!string.IsNullOrWhiteSpace(elementNode.Attributes["Binding"]?.Value)) { uiElement.RouteBinding = elementNode.Attributes["Binding"].Value; }
                     //解析Properties子节点
-                    XmlNode propertiesNode = uiElem.SelectSingleNode("Properties");
+                    XmlNode propertiesNode = elementNode.SelectSingleNode("Properties");
                     if (propertiesNode != null) {
-                        foreach (XmlNode refCmd in propertiesNode.ChildNodes) {
-                            if (refCmd.NodeType != XmlNodeType.Element) { continue; }
+                        foreach (XmlNode propertyNode in propertiesNode.ChildNodes) {
+                            if (propertyNode.NodeType != XmlNodeType.Element) { continue; }
                             // Each property child must carry both PropName and PropValue; a
                             // missing one throws.
-                            uiElement.CustomValues.Add(new ConfigValue { Name = refCmd.Attributes["PropName"].Value, Value = refCmd.Attributes["PropValue"].Value });
+                            uiElement.CustomValues.Add(new ConfigValue { Name = propertyNode.Attributes["PropName"].Value, Value = propertyNode.Attributes["PropValue"].Value });
                         }
                     }
                     //解析内层元素Elements
-                    XmlNode innerElementsNode = uiElem.SelectSingleNode("Elements");
+                    XmlNode innerElementsNode = elementNode.SelectSingleNode("Elements");
                     if (innerElementsNode != null) {
                         List<UIElement> innerUIElementsList = new List<UIElement>();
                         // Nested Elements are parsed recursively with the same rules, to any
@@ -485,27 +484,27 @@ namespace RalsaTia.Data {
                     m_Registers[index].r = val; m_Registers[index].g = val; m_Registers[index].b = val; m_Registers[index].vr = val; break;
             }
         }
-        internal bool SetRegisterValueByOffset(string regName, int regIndex, byte index1, byte index2, ushort val) {
+        internal bool SetRegisterValueByOffset(string regName, int regIndex, byte hi, byte lo, ushort val) {
             switch (regName) {
                 case "R":
-                    m_Registers[regIndex].r.SetBitsValue(index1, index2, val); break;
+                    m_Registers[regIndex].r.SetBitsValue(hi, lo, val); break;
                 case "G":
-                    m_Registers[regIndex].g.SetBitsValue(index1, index2, val); break;
+                    m_Registers[regIndex].g.SetBitsValue(hi, lo, val); break;
                 case "B":
-                    m_Registers[regIndex].b.SetBitsValue(index1, index2, val); break;
+                    m_Registers[regIndex].b.SetBitsValue(hi, lo, val); break;
                 case "VR":
-                    m_Registers[regIndex].vr.SetBitsValue(index1, index2, val); break;
+                    m_Registers[regIndex].vr.SetBitsValue(hi, lo, val); break;
                 case "RGB":
-                    m_Registers[regIndex].r.SetBitsValue(index1, index2, val);
-                    m_Registers[regIndex].g.SetBitsValue(index1, index2, val);
-                    m_Registers[regIndex].b.SetBitsValue(index1, index2, val);
+                    m_Registers[regIndex].r.SetBitsValue(hi, lo, val);
+                    m_Registers[regIndex].g.SetBitsValue(hi, lo, val);
+                    m_Registers[regIndex].b.SetBitsValue(hi, lo, val);
                     break;
                 case "All":
                 default:
-                    m_Registers[regIndex].r.SetBitsValue(index1, index2, val);
-                    m_Registers[regIndex].g.SetBitsValue(index1, index2, val);
-                    m_Registers[regIndex].b.SetBitsValue(index1, index2, val);
-                    m_Registers[regIndex].vr.SetBitsValue(index1, index2, val);
+                    m_Registers[regIndex].r.SetBitsValue(hi, lo, val);
+                    m_Registers[regIndex].g.SetBitsValue(hi, lo, val);
+                    m_Registers[regIndex].b.SetBitsValue(hi, lo, val);
+                    m_Registers[regIndex].vr.SetBitsValue(hi, lo, val);
                     break;
             }
 
@@ -515,41 +514,41 @@ namespace RalsaTia.Data {
         /// Same channel routing as the ushort overload; only the type of the value being written
         /// differs.
         /// </summary>
-        internal bool SetRegisterValueByOffset(string regName, int regIndex, byte index1, byte index2, byte val) {
+        internal bool SetRegisterValueByOffset(string regName, int regIndex, byte hi, byte lo, byte val) {
             switch (regName) {
                 case "R":
-                    m_Registers[regIndex].r.SetBitsValue(index1, index2, val); break;
+                    m_Registers[regIndex].r.SetBitsValue(hi, lo, val); break;
                 case "G":
-                    m_Registers[regIndex].g.SetBitsValue(index1, index2, val); break;
+                    m_Registers[regIndex].g.SetBitsValue(hi, lo, val); break;
                 case "B":
-                    m_Registers[regIndex].b.SetBitsValue(index1, index2, val); break;
+                    m_Registers[regIndex].b.SetBitsValue(hi, lo, val); break;
                 case "VR":
-                    m_Registers[regIndex].vr.SetBitsValue(index1, index2, val); break;
+                    m_Registers[regIndex].vr.SetBitsValue(hi, lo, val); break;
                 case "RGB":
-                    m_Registers[regIndex].r.SetBitsValue(index1, index2, val);
-                    m_Registers[regIndex].g.SetBitsValue(index1, index2, val);
-                    m_Registers[regIndex].b.SetBitsValue(index1, index2, val);
+                    m_Registers[regIndex].r.SetBitsValue(hi, lo, val);
+                    m_Registers[regIndex].g.SetBitsValue(hi, lo, val);
+                    m_Registers[regIndex].b.SetBitsValue(hi, lo, val);
                     break;
                 case "All":
                 default:
-                    m_Registers[regIndex].r.SetBitsValue(index1, index2, val);
-                    m_Registers[regIndex].g.SetBitsValue(index1, index2, val);
-                    m_Registers[regIndex].b.SetBitsValue(index1, index2, val);
-                    m_Registers[regIndex].vr.SetBitsValue(index1, index2, val);
+                    m_Registers[regIndex].r.SetBitsValue(hi, lo, val);
+                    m_Registers[regIndex].g.SetBitsValue(hi, lo, val);
+                    m_Registers[regIndex].b.SetBitsValue(hi, lo, val);
+                    m_Registers[regIndex].vr.SetBitsValue(hi, lo, val);
                     break;
             }
             return true;
         }
-        internal ushort GetRegisterValueByOffset(string regName, int regIndex, byte index1, byte index2) {
+        internal ushort GetRegisterValueByOffset(string regName, int regIndex, byte hi, byte lo) {
             switch (regName) {
                 case "R":
-                    return m_Registers[regIndex].r.GetBitsValue(index1, index2);
+                    return m_Registers[regIndex].r.GetBitsValue(hi, lo);
                 case "G":
-                    return m_Registers[regIndex].g.GetBitsValue(index1, index2);
+                    return m_Registers[regIndex].g.GetBitsValue(hi, lo);
                 case "B":
-                    return m_Registers[regIndex].b.GetBitsValue(index1, index2);
+                    return m_Registers[regIndex].b.GetBitsValue(hi, lo);
                 case "VR":
-                    return m_Registers[regIndex].vr.GetBitsValue(index1, index2);
+                    return m_Registers[regIndex].vr.GetBitsValue(hi, lo);
                 case "RGB":
                     break;
                 case "All":
@@ -557,13 +556,13 @@ namespace RalsaTia.Data {
             }
             // "RGB", "All" and any unrecognised name fall through to here and read the R channel
             // only, unlike the setters, which write several channels for those names.
-            return m_Registers[regIndex].r.GetBitsValue(index1, index2);
+            return m_Registers[regIndex].r.GetBitsValue(hi, lo);
         }
 
         /// <summary>
         /// Returns a new array, so resizing or reassigning entries in the result does not change
         /// the stored registers.
         /// </summary>
-        internal HexRGBVItem[] ToArray() { return m_Registers == null ? new HexRGBVItem[0] : m_Registers.Select(x => x).ToArray(); }
+        internal HexRGBVItem[] ToArray() { return m_Registers == null ? new HexRGBVItem[0] : m_Registers.ToArray(); }
     }
 }

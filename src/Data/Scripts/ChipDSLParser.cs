@@ -35,7 +35,7 @@ namespace RalsaTia.Data.Scripts
             // 拿到可枚举对象
             script = null;
             if (lines == null)
-                throw Exceptions.ArgumentNull("Enumerable<string> lines", $"枚举器为空");
+                throw Exceptions.ArgumentNull("Enumerable<string> lines", "枚举器为空");
 
             // 预解析，通过首行声明判定文件是否可能为合法脚本.
             if (!IsVaildChipFileLinesByOneLine((lines.FirstOrDefault() ?? string.Empty).Trim()))
@@ -49,35 +49,35 @@ namespace RalsaTia.Data.Scripts
             // 声明行内缓冲区
             string buffer;
             // 行段
-            string[] withSpaceLines;
+            string[] words;
             // 当前标签
             string currentTag = string.Empty;
             // 行缓冲区，当现阶段解析到分块行的尾部，解析到一个分块声明之后，将缓冲区添加到对应的块中
             List<string> localLines = new List<string>();
-            foreach (var i in lines)
+            foreach (var line in lines)
             {
                 // 拿到当前行，丢掉注释
-                buffer = StringUtils.SplitFirstBufferBlockNoComments(i);
+                buffer = StringUtils.SplitFirstBufferBlockNoComments(line);
                 // 当当前行为空或为chip解析需要忽略的行类型时跳过本次迭代
                 if (string.IsNullOrWhiteSpace(buffer) || chipFileHeaders.Contains(buffer))
                 {
                     continue;
                 }
                 // 拿头行数组长度
-                withSpaceLines = buffer.Split(' ');
-                if (withSpaceLines.Length == 2)
+                words = buffer.Split(' ');
+                if (words.Length == 2)
                 {
-                    if (withSpaceLines[0] == "def")
+                    if (words[0] == "def")
                     {
-                        currentTag = withSpaceLines[1];
+                        currentTag = words[1];
                         continue;
                     }
                     localLines.Add(buffer);
                     continue;
                 }
-                else if (withSpaceLines.Length == 1)
+                else if (words.Length == 1)
                 {
-                    OneLenLineParse(script, localLines, buffer, currentTag, withSpaceLines);
+                    OneLenLineParse(script, localLines, buffer, currentTag, words);
                     continue;
                 }
                 else
@@ -101,18 +101,16 @@ namespace RalsaTia.Data.Scripts
             return chipFileHeaders.Contains(oneLine);
         }
         private static void OneLenLineParse(DSLScript script, List<string> localLines,
-            string lineNoComments, string currentTag, string[] whiteSpaceSplitLines)
+            string lineNoComments, string currentTag, string[] words)
         {
             // 声明代码块，用于下方结束块声明的转换
-            if (whiteSpaceSplitLines[0].Equals("end"))
+            if (words[0].Equals("end"))
             {
                 // 认为当前是一个函数块
                 if (currentTag.StartsWith("func"))
                 {
-                    // 声明函数块
-                    var fuctionBlock = GetFunctionBlock(currentTag, localLines);
                     // 最后添加到代码块中到Fuction中
-                    script.FunctionBlocks?.Add(fuctionBlock);
+                    script.FunctionBlocks.Add(GetFunctionBlock(currentTag, localLines));
                 }
                 ///现在认为当前是一个默认寄存器声明块.
                 else if (currentTag.StartsWith("regvalues_default"))
@@ -123,21 +121,18 @@ namespace RalsaTia.Data.Scripts
                 // 骨干Block;级联掩码寄存器块.
                 else if (currentTag.StartsWith("attach_properties"))
                 {
-                    var attchBlock = GetAttachRegItemsBlock(currentTag, localLines);
-                    script.AttachRegItemsBlocks.Add(attchBlock);
+                    script.AttachRegItemsBlocks.Add(GetAttachRegItemsBlock(currentTag, localLines));
                 }
                 // 当前声明了一个计算表达式块
                 else if (currentTag.StartsWith("expression"))
                 {
-                    var epBlock = GetExpressionBlock(currentTag, localLines);
-                    script.ExpressionBlocks.Add(epBlock);
+                    script.ExpressionBlocks.Add(GetExpressionBlock(currentTag, localLines));
                 }
                 else
                 {
                     // 没有找到此块类型，我们认为此块为定义块
-                    var tagBlock = GetDefBlock(currentTag, localLines);
                     // 最后添加到脚本中
-                    script.DefBlocks.Add(tagBlock);
+                    script.DefBlocks.Add(GetDefBlock(currentTag, localLines));
                 }
                 // 在现阶段区块的分析已经完成，清空临时区块容器
                 localLines.Clear();
@@ -149,12 +144,12 @@ namespace RalsaTia.Data.Scripts
         }
 
         private static AttachRegItemsBlock GetAttachRegItemsBlock(
-            string tag, List<string> strings)
+            string tag, List<string> lines)
         {
             AttachRegItemsBlock block = new AttachRegItemsBlock(tag);
-            foreach (var i in strings)
+            foreach (var line in lines)
             {
-                if (!GetAttachItemFromBuffer(i, out var attachItem))
+                if (!GetAttachItemFromBuffer(line, out var attachItem))
                 {
                     //如果转换失败，则认为脚本有问题，跳过当前转换
                     continue;
@@ -164,12 +159,12 @@ namespace RalsaTia.Data.Scripts
             return block;
         }
 
-        private static DefBlock GetDefBlock(string tag, IEnumerable<string> strings)
+        private static DefBlock GetDefBlock(string tag, IEnumerable<string> lines)
         {
             DefBlock block = new DefBlock(tag);
-            foreach (var i in strings)
+            foreach (var line in lines)
             {
-                var splitArray = i.Split(':');
+                var splitArray = line.Split(':');
                 DefinitionLine definitionLine = new DefinitionLine
                 {
                     Name = splitArray[0]
@@ -180,23 +175,23 @@ namespace RalsaTia.Data.Scripts
             return block;
         }
 
-        private static FunctionBlock GetFunctionBlock(string tag, IEnumerable<string> strings)
+        private static FunctionBlock GetFunctionBlock(string tag, IEnumerable<string> lines)
         {
             FunctionBlock block = new FunctionBlock(tag);
-            foreach (var i in strings)
+            foreach (var lineText in lines)
             {
                 // 当RESULT行匹配时
-                if (i.Contains("="))
+                if (lineText.Contains("="))
                 {
-                    var splitArray = i.Split(new[] { '=' }, 2);
-                    if (i.StartsWith("RESULT"))
+                    var splitArray = lineText.Split(new[] { '=' }, 2);
+                    if (lineText.StartsWith("RESULT"))
                     {
                         block.ResultExpression = splitArray[1].Trim(' ', '\t');
                         break;
                     }
                     else
                     {
-                        FunctionBlockLine line = new FunctionBlockLine(i);
+                        FunctionBlockLine line = new FunctionBlockLine(lineText);
                         block.BlockLines.Add(line);
                         continue;
                     }
@@ -210,20 +205,20 @@ namespace RalsaTia.Data.Scripts
             return block;
         }
 
-        private static RegistersBlock GetRegistersBlock(string tag, IEnumerable<string> strings)
+        private static RegistersBlock GetRegistersBlock(string tag, IEnumerable<string> lines)
         {
             RegistersBlock registersBlock = new RegistersBlock(tag);
-            foreach (var i in strings)
+            foreach (var line in lines)
             {
-                registersBlock.Registers.Add(GetDefaultRegisterItemFromBuffer(i));
+                registersBlock.Registers.Add(GetDefaultRegisterItemFromBuffer(line));
             }
             return registersBlock;
         }
 
-        private static ExpressionBlock GetExpressionBlock(string tag, IEnumerable<string> strings)
+        private static ExpressionBlock GetExpressionBlock(string tag, IEnumerable<string> lines)
         {
             ExpressionBlock exp = new ExpressionBlock(tag);
-            exp.Expression = strings.First();
+            exp.Expression = lines.First();
             return exp;
         }
 
@@ -238,18 +233,17 @@ namespace RalsaTia.Data.Scripts
         static HexRGBVItem GetDefaultRegisterItemFromBuffer(string buffer)
         {
             // buffer => 0x1，0x2，0x3，0x4
-            ushort[] shortItemMap =
+            ushort[] values =
                 buffer.Split(',').Select(x => Convert.ToUInt16(x, 16)).ToArray();
-            if (shortItemMap.Length != 4)
+            if (values.Length != 4)
             {
                 throw Exceptions.ArgumentInvaild(
-                string.Format($"默认寄存器值元组所需参数数量不匹配"),
+                "默认寄存器值元组所需参数数量不匹配",
                 $"string {buffer}");
             }
 
-            HexRGBVItem registerItem = new HexRGBVItem(
-                shortItemMap[0], shortItemMap[1], shortItemMap[2], shortItemMap[3]);
-            return registerItem;
+            return new HexRGBVItem(
+                values[0], values[1], values[2], values[3]);
         }
     }
 }
