@@ -7,7 +7,7 @@ namespace RalsaTia {
         NotSet = 0,
         None = 1,
         AllCellsExceptHeader = 4,
-        AllCells = AllCellsExceptHeader | 2,
+        AllCells = AllCellsExceptHeader | ColumnHeader,
         ColumnHeader = 2,
         DisplayedCellsExceptHeader = 8,
         DisplayedCells = DisplayedCellsExceptHeader | ColumnHeader,

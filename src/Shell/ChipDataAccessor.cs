@@ -26,8 +26,7 @@ namespace RalsaTia.Shell
         /// <returns>当传入参数有误时或寄存器非法时抛出异常，查询寄存器结果成功时返回获得的寄存器值</returns>
         public object GetRegisterValue(string regName, int regIndex, byte beginIndex, byte endIndex)
         {
-            object result = RalsaTiaCore.GetRegisterValue(innerChipModel, regIndex, regName, beginIndex, endIndex);
-            return result;
+            return RalsaTiaCore.GetRegisterValue(innerChipModel, regIndex, regName, beginIndex, endIndex);
         }
         /// <summary>
         /// 设置寄存器值
@@ -51,19 +50,19 @@ namespace RalsaTia.Shell
         /// 获得当前芯片属性的值
         /// </summary>
         /// <typeparam name="TPropertyValue">想要获得的属性值类型,数值A，并不是数值B</typeparam>
-        /// <param name="route">像要获得的属性值的路由名，该名称需要在<seealso cref="DomainCore.AssemlyDefaultConfigs"/>中声明。</param>
+        /// <param name="route">像要获得的属性值的路由名，该名称需要在芯片属性域中声明。</param>
         /// <returns>想要获得的值，当获得错误时直接抛出异常</returns>
         public TPropertyValue GetPropertyValue<TPropertyValue>(string route)
         {
             string[] names = route.Split('/');
-            object obj = innerChipModel.GetPropertyValue(names[0], names[1], out EValueTypes types);
-            return (TPropertyValue)ValueConvert.ConvertToSpecifiedTypeValue<TPropertyValue>(obj);
+            object value = innerChipModel.GetPropertyValue(names[0], names[1], out _);
+            return (TPropertyValue)ValueConvert.ConvertToSpecifiedTypeValue<TPropertyValue>(value);
         }
 
         /// <summary>
         /// 设置当前芯片属性的值
         /// </summary>
-        /// <param name="route">你想修改的属性值路由，该路由需要在<seealso cref="DomainCore.AssemlyDefaultConfigs"/>中声明.</param>
+        /// <param name="route">你想修改的属性值路由，该路由需要在芯片属性域中声明.</param>
         /// <param name="propertyValue">想要修改成的值，该值必须是数值A，而不是数值B</param>
         public void SetPropertyValue(string route, object propertyValue)
         {

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace RalsaTia.Shell
 {
     /// <summary>
-    /// 此类类型中的所有成员都包涵一定的可拓展性，当<seealso cref="Core.RalsaTiaCore.LoadChipCompillerModelExtraAsmDll(string)"/>
+    /// 此类类型中的所有成员都包涵一定的可拓展性，当<seealso cref="ChipDomainShellServices.LoadChipExtraDllConfigs(ChipDllExtraBase)"/>
     /// 方法被有效调用时将自动载入相关拓展.
     /// </summary>
     public abstract class ChipDllExtraBase
@@ -65,16 +65,16 @@ namespace RalsaTia.Shell
         }
 
         public int TotalStep { get; set; } = 0;
-        internal List<Tuple<int, int, float>> Tuples { get; } = new List<Tuple<int, int, float>>();
+        internal List<Tuple<int, int, float>> GainStepMappings { get; } = new List<Tuple<int, int, float>>();
         internal CurrentGainStepInfoGen3To4 InfoGen3To4 { get; } = new CurrentGainStepInfoGen3To4();
         public void AddGainStepMapping(int key, int registorValue, float gainValue)
         {
-            Tuples.Add(new Tuple<int, int, float>(key, registorValue, gainValue));
+            GainStepMappings.Add(new Tuple<int, int, float>(key, registorValue, gainValue));
         }
 
         public void TotalStepLoop(Action<int, ChipDllExtraCGSInfoGen3To4Context> action)
         {
-            Tuples.Clear();
+            GainStepMappings.Clear();
             if (TotalStep <= 0)
             {
                 return;
@@ -95,7 +95,7 @@ namespace RalsaTia.Shell
                 return;
             }
             this.InfoGen3To4.TotalStep = this.TotalStep;
-            foreach (var item in Tuples)
+            foreach (var item in GainStepMappings)
             {
                 if (InfoGen3To4.GainStepMapping.ContainsKey(item.Item1))
                 {
@@ -115,8 +115,7 @@ namespace RalsaTia.Shell
 
         public void AddUICommand(string cmdName, CustomEventHandler eventHandler)
         {
-            UICommand uICommand = new UICommand(cmdName, eventHandler);
-            UICommands.Add(uICommand);
+            UICommands.Add(new UICommand(cmdName, eventHandler));
         }
     }
 
@@ -199,7 +198,7 @@ namespace RalsaTia.Shell
         internal string ChipVersion { get; }
 
         /// <summary>
-        /// 添加自定义方法，在您的逻辑中可以通过方法名称和参数调用并返回一个<seealso cref= "DLLMessage"/>，
+        /// 添加自定义方法，在您的逻辑中可以通过方法名称和参数调用并返回一个对象，
         /// 请确保您要声明的方法要合法并且能够返回预期的值.
         /// </summary>
         /// <param name="name">方法名称</param>

@@ -27,44 +27,44 @@ namespace RalsaTia.Shell
             CustomObjectComponent component = new CustomObjectComponent(typeof(TObject));
             if (routeDataInterops != null)
             {
-                Dictionary<string, PropertyAccessor> rdi = new Dictionary<string, PropertyAccessor>();
-                foreach (DataConstructorMappingItem<TObject> i in routeDataInterops.MappingItems)
+                Dictionary<string, PropertyAccessor> routeAccessors = new Dictionary<string, PropertyAccessor>();
+                foreach (DataConstructorMappingItem<TObject> item in routeDataInterops.MappingItems)
                 {
                     // When a route appears more than once, only its first mapping item is kept.
-                    if (rdi.ContainsKey(i.PropRoute)) continue;
-                    rdi.Add(i.PropRoute, new PropertyAccessor(
+                    if (routeAccessors.ContainsKey(item.PropRoute)) continue;
+                    routeAccessors.Add(item.PropRoute, new PropertyAccessor(
                         (src, val) =>
                         {
-                            // The handlers capture i from the foreach; since C# 5 each iteration
+                            // The handlers capture item from the foreach; since C# 5 each iteration
                             // has its own variable, so each accessor binds to its own item.
-                            i._DataApplyer?.Invoke(src as TObject, val);
+                            item._DataApplyer?.Invoke(src as TObject, val);
                         },
                         src =>
                         {
                             // A missing accessor yields null, and so does a src of another type,
                             // through the "as" cast.
-                            return i._DataAccessor?.Invoke(src as TObject);
+                            return item._DataAccessor?.Invoke(src as TObject);
                         }));
                 }
-                component.SetRouteInterops(rdi);
+                component.SetRouteInterops(routeAccessors);
             }
             if (propertyDataInterops != null)
             {
-                Dictionary<string, PropertyAccessor> pdi = new Dictionary<string, PropertyAccessor>();
-                foreach (DataConstructorMappingItem<TObject> i in propertyDataInterops.MappingItems)
+                Dictionary<string, PropertyAccessor> propertyAccessors = new Dictionary<string, PropertyAccessor>();
+                foreach (DataConstructorMappingItem<TObject> item in propertyDataInterops.MappingItems)
                 {
-                    if (pdi.ContainsKey(i.PropRoute)) continue;
-                    pdi.Add(i.PropRoute, new PropertyAccessor(
+                    if (propertyAccessors.ContainsKey(item.PropRoute)) continue;
+                    propertyAccessors.Add(item.PropRoute, new PropertyAccessor(
                         (src, val) =>
                         {
-                            i._DataApplyer?.Invoke(src as TObject, val);
+                            item._DataApplyer?.Invoke(src as TObject, val);
                         },
                         src =>
                         {
-                            return i._DataAccessor?.Invoke(src as TObject);
+                            return item._DataAccessor?.Invoke(src as TObject);
                         }));
                 }
-                component.SetCustomPropertyInterops(pdi);
+                component.SetCustomPropertyInterops(propertyAccessors);
             }
             components.Add(component);
             return true;

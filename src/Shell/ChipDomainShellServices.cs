@@ -311,7 +311,7 @@ namespace RalsaTia.Shell
             if (commandsCollection == null) return;
 
             SingletonInternal<CommandManager>.Instance.UpdateUISharedBindCommands(
-                 commandsCollection.Commands.Where(x => x is UICommand).Select(x => x as UICommand).ToArray());
+                 commandsCollection.Commands.OfType<UICommand>().ToArray());
 
             MessageCenter.PushMessageByType($"共添加{commandsCollection.Commands.Count}条UI共享命令", EMessageClass.Information);
         }

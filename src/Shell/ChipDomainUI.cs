@@ -19,9 +19,6 @@ namespace RalsaTia.Shell
         /// <param name="elements">包含的元素</param>
         public ChipDomainUIContainer(string name, object innerElem, List<ChipDomainUIElement> elements) : base(name, innerElem, elements)
         {
-            // These repeat what the base constructor already assigns, so the values are unchanged.
-            this.Name = name;
-            this.Elements = elements;
         }
         /// <summary>
         /// 创建一个布局容器实例

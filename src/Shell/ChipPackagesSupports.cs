@@ -21,7 +21,7 @@ namespace RalsaTia.Shell
             }
             if (!ChipDataParser.CheckChipTemplateFile(headerFile, out var chipHeader))
             {
-                MessageCenter.PushMessageByType($"检查工程芯片头时发生了异常", EMessageClass.Error);
+                MessageCenter.PushMessageByType("检查工程芯片头时发生了异常", EMessageClass.Error);
                 return false;
             }
 
@@ -80,10 +80,10 @@ namespace RalsaTia.Shell
                     MessageCenter.PushMessageByType("芯片bin文件校验失败：" + binFileName, EMessageClass.Information);
                     return false;
                 }
-                using (MemoryStream ms1 = new MemoryStream())
+                using (MemoryStream headerStream = new MemoryStream())
                 {
-                    entry.Extract(ms1);
-                    if (!ChipDataParser.LoadChipModelFromBuffer(ms1.ToArray(), entry.FileName, out var chip))
+                    entry.Extract(headerStream);
+                    if (!ChipDataParser.LoadChipModelFromBuffer(headerStream.ToArray(), entry.FileName, out var chip))
                     {
                         MessageCenter.PushMessageByType("芯片bin文件校验失败：" + binFileName, EMessageClass.Information);
                         return false;
@@ -108,8 +108,7 @@ namespace RalsaTia.Shell
             {
                 using (FileStream fs = new FileStream(binFileName, FileMode.Open, FileAccess.Read))
                 {
-                    long length = fs.Length;
-                    byte[] buffer = new byte[length];
+                    byte[] buffer = new byte[fs.Length];
                     fs.Read(buffer, 0, buffer.Length);
 
                     //借用DES（本团队自定义可更改），解密出bin字节流
@@ -134,15 +133,15 @@ namespace RalsaTia.Shell
             }
             FileInfo fileInfo = new FileInfo(binFileName.Replace('/', '\\').Split('\\').Last());
             //步骤2：预处理，用于检查当前输出文件夹是否存在，不存在则新建.
-            string projectName = Path.Combine(outputFolder, fileInfo.Name);
-            if (!Directory.Exists(projectName))
+            string projectDir = Path.Combine(outputFolder, fileInfo.Name);
+            if (!Directory.Exists(projectDir))
             {
-                Directory.CreateDirectory(projectName);
+                Directory.CreateDirectory(projectDir);
             }
             using (MemoryStream ms = new MemoryStream(buffer))
             using (ZipFile zfile = ZipFile.Read(ms))
             {
-                string baseDir = Path.GetFullPath(projectName);
+                string baseDir = Path.GetFullPath(projectDir);
                 if (!baseDir.EndsWith(Path.DirectorySeparatorChar.ToString()))
                 {
                     baseDir += Path.DirectorySeparatorChar;
@@ -158,7 +157,7 @@ namespace RalsaTia.Shell
                     }
                 }
                 //步骤3：提取zip流中的文件到指定文件夹（已有的文件被替换）
-                zfile.ExtractAll(projectName, ExtractExistingFileAction.OverwriteSilently);
+                zfile.ExtractAll(projectDir, ExtractExistingFileAction.OverwriteSilently);
             }
             return true;
         }

@@ -19,13 +19,12 @@ namespace RalsaTia.Shell
             RegisterValueInteropContext interop = new RegisterValueInteropContext();
             context?.Invoke(interop);
 
-            var convertersItem =
+            _ChipConvertersItems.Add(
                 new ChipConvertersItem(
                     interop.ChipId,
                     interop.ChipVersion,
                     interop.ConvFunctionTuples
-                    );
-            _ChipConvertersItems.Add(convertersItem);
+                    ));
             return this;
         }
 

@@ -34,8 +34,7 @@ namespace RalsaTia.Shell
         public void RegistCommandsCollection<TCollection>() where TCollection : IChipCommandsCollection, new() 
         {
             // Needs a parameterless constructor; a new instance is created on every call.
-            TCollection commandsCollection = new TCollection();
-            this.RegistCommandsCollection(commandsCollection);
+            this.RegistCommandsCollection(new TCollection());
         }
         /// <summary>
         /// 注册芯片命令集合

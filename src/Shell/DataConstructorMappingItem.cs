@@ -10,11 +10,11 @@ namespace RalsaTia.Shell
     {
         internal Func<TSource, object> _DataAccessor;
         internal Action<TSource, object> _DataApplyer;
-        readonly string m_PropName;
+        readonly string m_PropRoute;
 
         public DataConstructorMappingItem(string propName)
         {
-            m_PropName = propName;
+            m_PropRoute = propName;
         }
 
         internal Type PropertyValueType { get; private set; }
@@ -27,11 +27,7 @@ namespace RalsaTia.Shell
             }
 
             PropertyValueType = typeof(TPropertyValue);
-            _DataAccessor = (TSource src) =>
-            {
-                var value = dataAccessor(src);
-                return value;
-            };
+            _DataAccessor = src => dataAccessor(src);
 
             _DataApplyer = (TSource src, object val) =>
             {
@@ -43,6 +39,6 @@ namespace RalsaTia.Shell
             return this;
         }
 
-        public string PropRoute => m_PropName;
+        public string PropRoute => m_PropRoute;
     }
 }

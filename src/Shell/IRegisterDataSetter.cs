@@ -2,14 +2,10 @@ namespace RalsaTia.Shell
 {
     public interface IRegisterDataSetter<T> : IRegisterDataAccessorBase
     {
-        #region
-
         /// <summary>
         /// Typed value read or written at the register address.
         /// </summary>
         T Value { get; set; }
-
-        #endregion
     }
 
     /// <summary>
@@ -17,8 +13,6 @@ namespace RalsaTia.Shell
     /// </summary>
     public interface IRegisterDataAccessorBase
     {
-        #region
-
         string RegName { get; set; }
 
         int RegIndex { get; set; }
@@ -26,7 +20,5 @@ namespace RalsaTia.Shell
         int Index1 { get; set; }
 
         int Index2 { get; set; }
-
-        #endregion
     }
 }

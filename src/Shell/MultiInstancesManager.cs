@@ -50,9 +50,9 @@ namespace RalsaTia.Shell
             var value = model.GetPropertyValue(names[0], names[1], out var type);
             try
             {
-                if (ValueConvert.BufferToValue(value.ToString(), type, out var value1))
+                if (ValueConvert.BufferToValue(value.ToString(), type, out var converted))
                 {
-                    return (T)value1 ;
+                    return (T)converted ;
                 }
                 return default(T);
             }

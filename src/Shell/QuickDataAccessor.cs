@@ -105,11 +105,10 @@ namespace RalsaTia.Shell
             bool valueIsSwitch;
             object val;
             RalsaTiaCore.GetPropertyValueByRoute(DomainCurrent.CurrentChipModel, route, out valueIsSwitch, out val);
-            object obj = val;
             // Switch properties are stored as numbers; only exactly 1 becomes true, so 2 or any
             // other value reads as false.
-            if (valueIsSwitch) obj = Convert.ToDecimal(val) == decimal.One;
-            return (T)ValueConvert.ConvertToSpecifiedTypeValue<T>(obj);
+            if (valueIsSwitch) val = Convert.ToDecimal(val) == decimal.One;
+            return (T)ValueConvert.ConvertToSpecifiedTypeValue<T>(val);
         }
         /// <summary>
         /// 获取日志芯片数据对象的指定类型的属性值
@@ -143,7 +142,7 @@ namespace RalsaTia.Shell
             // The caller's context fills the getter before the existence check, so it runs even
             // when the chip is missing and 0 is returned.
             getterContext?.Invoke(dataGetter);
-            if (!RalsaTiaCore.IsChipExisted(chipId, version)) return default(ushort);
+            if (!RalsaTiaCore.IsChipExisted(chipId, version)) return 0;
             // Indexes are cast to byte, so values above 255 wrap: Index1 = 256 is sent as 0.
             ushort val = RalsaTiaCore.GetRegisterValue(DataContainer.GetChipModel(chipId, version), dataGetter.RegIndex, dataGetter.RegName, (byte)dataGetter.Index1, (byte)dataGetter.Index2);
             MessageCenter.PushMessageByType(string.Format("寄存器值获取，Index:{0} RegName:{1} Index1:{2} Index2:{3} Value:{4}", dataGetter.RegIndex, dataGetter.RegName, (byte)dataGetter.Index1, (byte)dataGetter.Index2, string.Format("0x{0:X4}", val)), EMessageClass.Information);
@@ -173,11 +172,10 @@ namespace RalsaTia.Shell
         {
             RegisterDataGetter dataGetter = new RegisterDataGetter();
             getterContext?.Invoke(dataGetter);
-            T val = default(T);
             object regVal = RalsaTiaCore.GetRegisterValue(DomainCurrent.CurrentChipModel, dataGetter.RegIndex, dataGetter.RegName, (byte)dataGetter.Index1, (byte)dataGetter.Index2);
             // The core returns ushort, boxed here as object; T must be exactly ushort, since
             // unboxing to int or byte throws InvalidCastException.
-            val = (T)regVal;
+            T val = (T)regVal;
             MessageCenter.PushMessageByType(string.Format("寄存器值获取，Index:{0} RegName:{1} Index1:{2} Index2:{3} Value:{4}", dataGetter.RegIndex, dataGetter.RegName, (byte)dataGetter.Index1, (byte)dataGetter.Index2, string.Format("0x{0:X4}", val)), EMessageClass.Information);
             return val;
         }
@@ -290,12 +288,11 @@ namespace RalsaTia.Shell
             List<decimal> vals = new List<decimal>();
             foreach (var route in DomainCurrent.CurrentGammaConfigs.Routes) 
             {
-                bool valuesIsSwitch;
                 object val;
                 // A route that fails to resolve contributes 0, so the array keeps one entry per
                 // configured route, in the configured order, which the gamma method can rely on.
-                bool b = RalsaTiaCore.GetPropertyValueByRoute(DomainCurrent.CurrentChipModel, route, out valuesIsSwitch, out val) ? true : false;
-                vals.Add(Convert.ToDecimal(b ? val : "0"));
+                bool resolved = RalsaTiaCore.GetPropertyValueByRoute(DomainCurrent.CurrentChipModel, route, out _, out val);
+                vals.Add(Convert.ToDecimal(resolved ? val : "0"));
             }
             return DomainCurrent.CurrentGammaConfigs.GetGammaMethod(out gamma, vals.ToArray());
         }
@@ -367,7 +364,7 @@ namespace RalsaTia.Shell
                 object val;
                 // Unresolved routes map to boxed int 0, while switches map to bool, so the value
                 // types differ across entries.
-                if (!RalsaTiaCore.GetPropertyValueByRoute(DomainCurrent.CurrentChipModel, x, out valueIsSwitch, out val)) return 0 as object;
+                if (!RalsaTiaCore.GetPropertyValueByRoute(DomainCurrent.CurrentChipModel, x, out valueIsSwitch, out val)) return 0;
                 // Convert.ToBoolean treats any non-zero as true, unlike the other getters, which
                 // test for exactly 1.
                 return valueIsSwitch ? Convert.ToBoolean(val) : val;

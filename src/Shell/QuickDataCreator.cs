@@ -35,14 +35,7 @@ namespace RalsaTia.Shell
         public DataConstructorMappingItem<TSource> CreateDCMappingItem<TSource, TProperty>(string propRoute, Func<TSource, TProperty> getter, Action<TSource, TProperty> setter)
         {
             DataConstructorMappingItem<TSource> item = new DataConstructorMappingItem<TSource>(propRoute);
-            item.SetPropertyValueLogic<TProperty>(src =>
-            {
-                TProperty val = getter(src);
-                // A null getter result becomes default(TProperty), which for reference types is
-                // still null.
-                if (val is null) return default(TProperty);
-                return val;
-            }, setter);
+            item.SetPropertyValueLogic<TProperty>(src => getter(src), setter);
             return item;
         }
         /// <summary>

@@ -32,19 +32,15 @@ namespace RalsaTia.Shell
                 {
                     TPropertyValue value = (TPropertyValue)ValueConvert.ConvertToSpecifiedTypeValue<TPropertyValue>(propertyValue);
                     convBackFunc?.Invoke(accessor, value);
-                }, (accessor) =>
-                {
-                    object value = convForwardFunc(accessor);
-                    return value;
-                }));
+                }, (accessor) => convForwardFunc(accessor)));
         }
 
         internal List<Tuple<string, Action<ChipDataAccessor, object>, Func<ChipDataAccessor, object>>> ConvFunctionTuples
         {
             // The list is created on first access, so the backing field stays null until a
             // function is added or the list is read.
-            get { if (_m_ConvFunctionTuples == null) { _m_ConvFunctionTuples = new List<Tuple<string, Action<ChipDataAccessor, object>, Func<ChipDataAccessor, object>>>(); } return _m_ConvFunctionTuples; }
-        } List<Tuple<string, Action<ChipDataAccessor, object>, Func<ChipDataAccessor, object>>> _m_ConvFunctionTuples;
+            get { if (m_ConvFunctionTuples == null) { m_ConvFunctionTuples = new List<Tuple<string, Action<ChipDataAccessor, object>, Func<ChipDataAccessor, object>>>(); } return m_ConvFunctionTuples; }
+        } List<Tuple<string, Action<ChipDataAccessor, object>, Func<ChipDataAccessor, object>>> m_ConvFunctionTuples;
         #endregion
     }
 }
@@ -71,9 +67,9 @@ namespace RalsaTia.Shell
         /// </summary>
         /// <typeparam name="TContainer">容器类型，可以通过自定义容器设置参数覆盖</typeparam>
         /// <param name="containerName">设置覆盖参数的容器名称 <para/>与此处覆盖值匹配的参数将应用当芯片切换至指定容器时</param>
-        /// <param name="overload">当在芯片文件中宿主容器Owner类型为<see cref="ContainerType.Overload"/>时，应当使用此处为单个宿主容器设置的覆盖值</param> 
+        /// <param name="overload">当在芯片文件中宿主容器Owner类型为“{Overload}”时，应当使用此处为单个宿主容器设置的覆盖值</param> 
         public void SetContainerOverloads<TContainer>(string containerName, TContainer overload) where TContainer : class
-        { RalsaTia.Common.SingletonInternal<UIEngineCore>.Instance.SetContainerOverloads(containerName, overload); }
+        { SingletonInternal<UIEngineCore>.Instance.SetContainerOverloads(containerName, overload); }
 
         /// <summary>
         /// 查询ui引擎是否处于宿主容器的注入阶段
@@ -85,7 +81,7 @@ namespace RalsaTia.Shell
             if (string.IsNullOrWhiteSpace(containerName))
             {
                 return SingletonInternal<UIEngineCore>.Instance.IsContainerInjecting;
-            };
+            }
 
             // A name only counts when it matches the container currently being injected and
             // injection is still in progress. A blank name asks only whether any injection is
@@ -149,8 +145,7 @@ namespace RalsaTia.Shell
 
         public void RegistUIEngineConstructorRule<TUIRule>() where TUIRule : IUIEngineConstructorRule, new()
         {
-            TUIRule rule = new TUIRule();
-            UIEngineConstructorRules.Add(rule);
+            UIEngineConstructorRules.Add(new TUIRule());
         }
     }
 }
@@ -275,7 +270,7 @@ namespace RalsaTia.Shell
                 return false;
             }
             
-            if (Common.ChipDomainWeb.OSS.GetResponseBuffer(path, out byte[] Buffer) == false)
+            if (Common.ChipDomainWeb.OSS.GetResponseBuffer(path, out byte[] buffer) == false)
                 return false;
 
             if (!System.IO.Directory.Exists(DefineDirectories.ChipDomainCacheDir))
@@ -287,9 +282,9 @@ namespace RalsaTia.Shell
             // version of that chip (FileMode.Create truncates).
             var destPath = System.IO.Path.Combine(DefineDirectories.ChipDomainCacheDir, chipName + ".bin");
 
-            using (var desFs = new System.IO.FileStream(destPath, System.IO.FileMode.Create))
+            using (var cacheStream = new System.IO.FileStream(destPath, System.IO.FileMode.Create))
             {
-                desFs.Write(Buffer, 0, Buffer.Length);
+                cacheStream.Write(buffer, 0, buffer.Length);
             }
 
             // Importing the cached file copies it again into the packages directory and records
@@ -321,20 +316,20 @@ namespace RalsaTia.Shell
             string chipPath = Common.ChipDomainWeb.OSS.GetStoredInfo("ChipPkgPath");
             // Both kinds of slash become '&' here so the header name forms one folder level under
             // ChipPkgPath.
-            string chipDomain = chipHeader.Name.Replace('\\', '&').Replace('/', '&');
+            string cloudChipName = chipHeader.Name.Replace('\\', '&').Replace('/', '&');
             string chipVersion = chipHeader.Version;
 
-            var postPath = System.IO.Path.Combine(chipPath, chipDomain, chipVersion + ".bin");
+            var postPath = System.IO.Path.Combine(chipPath, cloudChipName, chipVersion + ".bin");
 
             bool putResult = false;
 
             using (var fs = System.IO.File.OpenRead(fileName))
             {
-                var Buffer = new byte[fs.Length];
+                var buffer = new byte[fs.Length];
 
-                fs.Read(Buffer, 0, Buffer.Length);
+                fs.Read(buffer, 0, buffer.Length);
 
-                putResult = Common.ChipDomainWeb.OSS.PutRequest(Buffer, postPath);
+                putResult = Common.ChipDomainWeb.OSS.PutRequest(buffer, postPath);
             }
 
 
@@ -344,7 +339,7 @@ namespace RalsaTia.Shell
                 // under another name do not change it.
                 if (!_DownloadChipTypePathMap.ContainsKey(chipHeader.Id))
                 {
-                    _DownloadChipTypePathMap.Add(chipHeader.Id, chipDomain);
+                    _DownloadChipTypePathMap.Add(chipHeader.Id, cloudChipName);
                 }
 
                 CloudChipVersions?.Update(chipHeader.Id, chipHeader.Version);
@@ -406,9 +401,7 @@ namespace RalsaTia.Shell
 
         public bool UpdateChipVersion(int chipId, string chipVersion)
         {
-            bool result = _VersionsTable.Update(chipId, chipVersion);
-
-            return result;
+            return _VersionsTable.Update(chipId, chipVersion);
         }
 
         public bool ChipExist(int chipId, out List<Common.ChipVersion> chipVersions)
@@ -437,18 +430,18 @@ namespace RalsaTia.Shell
             // enumerating the table would invalidate the enumeration.
             var removeChipVersions = new List<Tuple<int, string>>();
 
-            foreach (var chipVersionDic in versionsTable.Select(x => x))
+            foreach (var chipEntry in versionsTable)
             {
-                foreach (var chipVersion in chipVersionDic.Value)
+                foreach (var chipVersion in chipEntry.Value)
                 {
                     // Every version whose chip no longer exists in the core is reported and
                     // dropped.
-                    if (!Core.RalsaTiaCore.IsChipExisted(chipVersionDic.Key, chipVersion.Version))
+                    if (!Core.RalsaTiaCore.IsChipExisted(chipEntry.Key, chipVersion.Version))
                     {
                         MessageCenter.PushMessageByType(
-                            $"扫描芯片异常，发现了无效的芯片版本，Id：{chipVersionDic.Key} Version：{chipVersion.Version} 已删除。", EMessageClass.Exclamation);
+                            $"扫描芯片异常，发现了无效的芯片版本，Id：{chipEntry.Key} Version：{chipVersion.Version} 已删除。", EMessageClass.Exclamation);
 
-                        removeChipVersions.Add(new Tuple<int, string>(chipVersionDic.Key, chipVersion.Version));
+                        removeChipVersions.Add(new Tuple<int, string>(chipEntry.Key, chipVersion.Version));
                     }
                 }
             }
@@ -468,7 +461,7 @@ namespace RalsaTia.Shell
 
             var chipVersionPath = Common.ChipDomainWeb.OSS.GetStoredInfo("ChipListFile");
 
-            byte[] Buffer;
+            byte[] buffer;
 
             if (!Common.ChipDomainWeb.OSS.IsFileExist(chipVersionPath))
             {
@@ -482,9 +475,9 @@ namespace RalsaTia.Shell
             else
             {
                 // If the download fails, CloudChipVersions keeps its previous value.
-                if (Common.ChipDomainWeb.OSS.GetResponseBuffer(chipVersionPath, out Buffer))
+                if (Common.ChipDomainWeb.OSS.GetResponseBuffer(chipVersionPath, out buffer))
                 {
-                    var strJson = System.Text.Encoding.UTF8.GetString(Buffer);
+                    var strJson = System.Text.Encoding.UTF8.GetString(buffer);
 
                     CloudChipVersions = ChipVersionsTable.FromJson(strJson);
                 }
@@ -500,15 +493,15 @@ namespace RalsaTia.Shell
             }
             else
             {
-                if (Common.ChipDomainWeb.OSS.GetResponseBuffer(chipTypeMapPath, out Buffer))
+                if (Common.ChipDomainWeb.OSS.GetResponseBuffer(chipTypeMapPath, out buffer))
                 {
-                    var strJson = System.Text.Encoding.UTF8.GetString(Buffer);
+                    var strJson = System.Text.Encoding.UTF8.GetString(buffer);
 
-                    var dic = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<int, string>>(strJson);
+                    var cloudTypeMap = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<int, string>>(strJson);
 
                     // Ids already mapped locally keep their local folder names, and cloud entries
                     // only fill gaps.
-                    foreach (var kv in dic)
+                    foreach (var kv in cloudTypeMap)
                     {
                         if (!_DownloadChipTypePathMap.ContainsKey(kv.Key))
                             _DownloadChipTypePathMap.Add(kv.Key, kv.Value);
@@ -554,9 +547,7 @@ namespace RalsaTia.Shell
             }
 
             // Returns -1 both for an unknown chip and for a version not in its list.
-            var index = chipVersions.FindIndex(x => x.Version == version);
-
-            return index;
+            return chipVersions.FindIndex(x => x.Version == version);
         }
 
         /// <summary>
@@ -653,12 +644,12 @@ namespace RalsaTia.Shell.Protocol
 
             // Each custom method is adapted so its result is copied into a ResultData with the
             // same success flag, message and payload.
-            foreach (var cmdm in configs.CustomProtocolMethods)
+            foreach (var methodItem in configs.CustomProtocolMethods)
             {
                 instance.AddCommand(
-                    new ProtocolCommand(cmdm.Name, (source, ps) =>
+                    new ProtocolCommand(methodItem.Name, (source, withParams) =>
                     {
-                        var result = cmdm.ResultFunc(source, ps);
+                        var result = methodItem.ResultFunc(source, withParams);
                         return new ResultData(result.Successed, result.Message, result.Result);
                     }));
             }

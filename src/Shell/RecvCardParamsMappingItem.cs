@@ -4,8 +4,6 @@ using RalsaTia.Data;
 using RalsaTia.Common;
 namespace RalsaTia.Shell
 {
-    #region 接收卡参数映射项类型
-#pragma warning disable CS0649
     /// <summary>
     /// 接收卡类型
     /// </summary>
@@ -24,6 +22,4 @@ namespace RalsaTia.Shell
         /// </summary>
         public string Name { get; }
     }
-#pragma warning restore CS0649
 }
-#endregion
