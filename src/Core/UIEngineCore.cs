@@ -652,8 +652,7 @@ namespace RalsaTia.Core
         {
             var configs = DomainCurrent.CurrentUIConfigs;
             // When names repeat, the first container with the name is used.
-            var container = configs.UIContainers.FirstOrDefault(x => x.Name == containerName);
-            return container;
+            return configs.UIContainers.FirstOrDefault(x => x.Name == containerName);
         }
 
         #endregion 内部工具方法函数
