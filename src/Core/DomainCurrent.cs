@@ -434,7 +434,7 @@ namespace RalsaTia.Core
             private set;
         }
 
-        public bool RunFormula(ChipModel chipModel, RalsaTia.Data.FormulaData formulaData, out object val)
+        public bool RunFormula(ChipModel chipModel, FormulaData formulaData, out object val)
         {
             val = 0;
             if ( formulaData == null ) { throw Exceptions.ArgumentNull("FormulaData formulaData", "公式数据为空"); }
